@@ -1,0 +1,10 @@
+namespace SelbeRix.Ads
+{
+	/// <summary>
+	/// Outcome passed to the ShowInterstitial callback.
+	/// </summary>
+	public enum InterstitialStatus
+	{
+		Close, Failed, NotReady
+	}
+}

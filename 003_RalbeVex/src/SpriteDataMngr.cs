@@ -1,0 +1,123 @@
+using UnityEngine;
+using RalbeVex.Public;
+using SimpleJSON;
+using System.Collections.Generic;
+
+public class SpriteDataMngr
+{
+
+    /// <summary>
+    /// Built on first Instance access, which fills allSprites from the ObjectsForSprites prefab in
+    /// Resources.
+    /// </summary>
+    static private SpriteDataMngr instance;
+
+    public Dictionary<string, Sprite> allSprites;
+
+    public const string defaultJsonValue = "";
+
+    public const string spritePath = "GameSprite/Objects/";
+    public const string ObjectsForSprites = "GameSprite/Objects/ObjectsForSprites";
+
+    private SpriteDataMngr()
+    {
+        LoadAllSpritePrefabs();
+    }
+
+    static public SpriteDataMngr Instance
+    {
+        get
+        {
+            if (null == instance)
+            {
+                instance = new SpriteDataMngr();
+            }
+            return instance;
+        }
+    }
+
+    /// <summary>
+    /// Builds a sprite for each name from the GameConst lists plus two fixed names. Dictionary.Add
+    /// throws if a name appears twice across the lists.
+    /// </summary>
+    private void LoadAllSprite()
+    {
+        allSprites = new Dictionary<string, Sprite>();
+        List<string> all = GameConst.GetAllCandys();
+        for (int i = 0; i < all.Count; i++)
+        {
+            allSprites.Add(all[i], LoadCollectionSpriteBytes(all[i]));
+        }
+
+        List<string> all1 = GameConst.GetAllMats();
+        for (int i = 0; i < all1.Count; i++)
+        {
+            allSprites.Add(all1[i], LoadCollectionSpriteBytes(all1[i]));
+        }
+
+        List<string> all2 = GameConst.GetAllMachns();
+        for (int i = 0; i < all2.Count; i++)
+        {
+            allSprites.Add(all2[i], LoadCollectionSpriteBytes(all2[i]));
+        }
+
+        List<string> all3 = GameConst.GetAllMissionFatherCollections();
+        for (int i = 0; i < all3.Count; i++)
+        {
+            allSprites.Add(all3[i], LoadCollectionSpriteBytes(all3[i]));
+        }
+
+        List<string> all4 = GameConst.GetAllProps();
+        for (int i = 0; i < all4.Count; i++)
+        {
+            allSprites.Add(all4[i], LoadCollectionSpriteBytes(all4[i]));
+        }
+        List<string> all5 = GameConst.GetAllCollectionGroups();
+        for (int i = 0; i < all5.Count; i++)
+        {
+            allSprites.Add(all5[i], LoadCollectionSpriteBytes(all5[i]));
+        }
+        allSprites.Add("unversal_sprite", LoadCollectionSpriteBytes("unversal_sprite"));
+        allSprites.Add("obs_bubble2", LoadCollectionSpriteBytes("obs_bubble2"));
+    }
+
+    private void LoadAllSpritePrefabs()
+    {
+        allSprites = new Dictionary<string, Sprite>();
+        SpriteRenderer[] srs = LoadCollectionSpritePrefabs(ObjectsForSprites);
+        for (int i = 0; i < srs.Length; i++)
+        {
+            // Keys are the renderers' object names. Two children with the same name make Add
+            // throw.
+            allSprites.Add(srs[i].name, srs[i].sprite);
+        }
+    }
+
+    public Sprite LoadCollectionSpriteBytes(string imageName)
+    {
+        // Loads from "GameSprite/Objects/" plus the name. Each call creates a new Sprite over the
+        // whole texture with a centred pivot, and nothing is cached.
+        string fullname = spritePath + imageName;
+        Texture2D texture = StreamTextureLoader.GetTextureDefault();
+        StreamTextureLoader.LoadTexture(fullname, ref texture, false, true);
+        Sprite newSprite = Sprite.Create(texture, new UnityEngine.Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
+        return newSprite;
+    }
+
+    public SpriteRenderer[] LoadCollectionSpritePrefabs(string pathInResources)
+    {
+        string path = pathInResources;
+        // Returns null, not an empty array, when nothing is found at the Resources path.
+        GameObject container = Resources.Load<GameObject>(path);
+        SpriteRenderer[] spriteCollection = null;
+        if (container != null)
+        {
+            // Inactive children are left out, since includeInactive is not passed.
+            spriteCollection = container.GetComponentsInChildren<SpriteRenderer>();
+        }
+        return spriteCollection;
+    }
+
+
+
+}
