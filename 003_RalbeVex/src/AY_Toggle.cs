@@ -1,12 +1,8 @@
 using System;
-using Modules.Sound;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.Events;
 using UnityEngine.UI;
-using UnityEngine.SocialPlatforms;
-using UnityEngine.UI.Windows;
-using SYVORIX.UIFrame.Common;
 
 /// <summary>
 /// Switch button with three looks: normal, on and past (completed); each look has its own object,

@@ -1,4 +1,3 @@
-using Modules.Sound;
 using UnityEngine;
 using UnityEngine.Events;
 

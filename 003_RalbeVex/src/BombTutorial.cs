@@ -1,7 +1,6 @@
 using RalbeVex.Public;
 using UnityEngine;
 using DG.Tweening;
-using UnityEngine.Serialization;
 
 /// <summary>
 /// Three steps. Step 0 finishes at once. Step 1 points at the bomb button with prompt1 and grants

@@ -4,8 +4,6 @@ using SYVORIX.UIFrame;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using DG.Tweening;
-using LevelTemplate;
-using UniRx;
 
 /// <summary>
 /// Tutorial overlay that waits for a bubble to be added, then fades in a mask, a prompt and a

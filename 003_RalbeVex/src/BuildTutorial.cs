@@ -4,8 +4,6 @@ using SYVORIX.UIFrame;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using DG.Tweening;
-using LevelTemplate;
-using UniRx;
 
 /// <summary>
 /// Tutorial overlay that points at the shuffle control and ends when the player shuffles or taps

@@ -4,7 +4,6 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using RalbeVex.Public;
 using DG.Tweening;
-using PPview;
 using SelbeRix.Analytics.GTA;
 
 /// <summary>

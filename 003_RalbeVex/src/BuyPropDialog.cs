@@ -5,7 +5,6 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using RalbeVex.Public;
 using DG.Tweening;
-using PPview;
 using TMPro;
 using SelbeRix.Analytics.GTA;
 using SelbeRix.Common;

@@ -4,7 +4,6 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using RalbeVex.Public;
 using DG.Tweening;
-using PPview;
 
 /// <summary>
 /// Reward screen showing the preview map of a finished chapter.

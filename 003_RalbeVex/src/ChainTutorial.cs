@@ -5,8 +5,6 @@ using SYVORIX.UIFrame;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using DG.Tweening;
-using LevelTemplate;
-using UniRx;
 
 /// <summary>
 /// Chain tutorial that highlights every default letter cell holding a chain, then waits for

@@ -1,7 +1,6 @@
 using System;
 using System.Text;
 using RalbeVex.Public;
-using RalbeVex.Twisting;
 using SYVORIX.UIFrame;
 using UnityEngine;
 using UnityEngine.UI;

@@ -3,9 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using RalbeVex.Public;
 using RalbeVex.Private;
-using RalbeVex.Local.Implement;
-using RalbeVex.Local;
-using SYVORIX.Public;
 using SYVORIX.UIFrame;
 using SelbeRix.Analytics.GTA;
 using SelbeRix.Analytics;
@@ -13,7 +10,6 @@ using SelbeRix.Ads;
 using SelbeRix.Facebook;
 using SelbeRix.Mail;
 using SelbeRix.Utils;
-using SelbeRix.External;
 using SelbeRix.App;
 
 using UnityEngine;

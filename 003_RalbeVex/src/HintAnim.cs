@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Security.Cryptography;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using SYVORIX.UIFrame;
 

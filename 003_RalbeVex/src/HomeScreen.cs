@@ -5,18 +5,12 @@ using TMPro;
 using RalbeVex.Public;
 using SYVORIX;
 using SYVORIX.UIFrame;
-using RalbeVex.Base;
 using DG.Tweening;
 using SelbeRix.Mail;
-using DG.Tweening.Core;
 using SelbeRix.Utils;
-using Direction;
-using RalbeVex.Base.Tutorial;
 using System.Collections.Generic;
 using System.Collections;
-using Notification;
 using System.Runtime.CompilerServices;
-using DG.Tweening.Core.Enums;
 
 public class HomeScreen : AY_ScreenView
 {

@@ -6,7 +6,6 @@ using UnityEngine.UI;
 using SYVORIX;
 using SYVORIX.UIFrame;
 using RalbeVex.Public;
-using UnityEngine.Assertions;
 using TMPro;
 using SelbeRix.Facebook;
 

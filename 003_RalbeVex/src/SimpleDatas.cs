@@ -1,5 +1,4 @@
 using RalbeVex;
-using RalbeVex.FabulaTech;
 using RalbeVex.Public;
 using System;
 using System.Collections.Generic;

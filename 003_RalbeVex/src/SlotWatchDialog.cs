@@ -8,7 +8,6 @@ using SYVORIX.UIFrame;
 using SelbeRix.Analytics;
 using SelbeRix.Common;
 using SelbeRix.Ads;
-using DG.Tweening.Core.Easing;
 using TMPro;
 
 /// <summary>

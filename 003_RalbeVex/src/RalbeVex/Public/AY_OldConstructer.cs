@@ -1,7 +1,6 @@
 using System;
 using SelbeRix.App;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using RalbeVex.Private;
 using SelbeRix.Common;

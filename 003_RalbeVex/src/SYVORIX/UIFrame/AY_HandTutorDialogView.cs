@@ -1,4 +1,3 @@
-using SYVORIX.UIFrame.Common;
 using UnityEngine;
 using UnityEngine.UI;
 namespace SYVORIX.UIFrame

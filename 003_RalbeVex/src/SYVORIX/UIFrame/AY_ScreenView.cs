@@ -1,4 +1,3 @@
-using SYVORIX.ViewModel;
 using UnityEngine;
 
 namespace SYVORIX.UIFrame

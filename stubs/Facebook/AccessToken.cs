@@ -1,0 +1,25 @@
+// Stand-in for the Facebook SDK: the access token of the logged-in user.
+using System;
+
+namespace Facebook.Unity
+{
+    public class AccessToken
+    {
+        /// <summary>The token of the logged-in user; null when nobody is logged in.</summary>
+        public static AccessToken CurrentAccessToken { get; internal set; }
+
+        public string TokenString { get; private set; }
+
+        public string UserId { get; private set; }
+
+        /// <summary>UTC.</summary>
+        public DateTime ExpirationTime { get; private set; }
+
+        internal AccessToken(string tokenString, string userId, DateTime expirationTime)
+        {
+            TokenString = tokenString;
+            UserId = userId;
+            ExpirationTime = expirationTime;
+        }
+    }
+}
