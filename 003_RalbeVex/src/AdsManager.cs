@@ -131,9 +131,9 @@ public class AdsManager : MonoBehaviour
 				if (callBack != null) {
 					callBack (state);
 				}
-				// The cooldown starts only on DISPLAYED. Every other status leaves the stored time
+				// The cooldown starts only on Close (the ad was shown). Every other status leaves the stored time
 				// unchanged.
-				if (state == InterstitialStatus.DISPLAYED) {
+				if (state == InterstitialStatus.Close) {
 					if(!FirstAdsPoped){
 						FirstAdsPoped = true;
 					}

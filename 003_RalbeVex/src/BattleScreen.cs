@@ -15,28 +15,6 @@ using UnityEngine.Events;
 using UnityEngine.UI;
 using UnityObject = UnityEngine.Object;
 
-/// <summary>
-/// A pending selection: which component type the next press should target and what to run on it.
-/// Executed keeps it to a single run.
-/// </summary>
-public class ChoseThingsAffsir {
-	public Type targetType;
-	public Action<UnityObject> afterSelectedDo;
-	private bool executed = false;
-
-	public ChoseThingsAffsir(Type tarType, Action<UnityObject> afterSelect)
-	{
-		targetType = tarType;
-		afterSelectedDo = afterSelect;
-	}
-
-	public bool Executed
-	{
-		get { return executed; }
-		set { executed = value; }
-	}
-}
-
 public class BattleScreen : AY_ScreenView
 {
     public BadNet badNetBehaviour;
@@ -1360,8 +1338,8 @@ public class BattleScreen : AY_ScreenView
     {
         base.OnEnterBegin();
         AudioHelper.PlayMusicFadein("MusicGame/2",string.Empty,true,0.7f);
-        music.isOn = !RalbeVex.Public.AY_AudioMgr.musicMute;
-        sound.isOn = !RalbeVex.Public.AY_AudioMgr.soundMute;
+        music.isOn = !AudioHelper.musicMute;
+        sound.isOn = !AudioHelper.soundMute;
     }
 
     /// <summary>
@@ -1420,7 +1398,7 @@ public class BattleScreen : AY_ScreenView
             // 启动教程
             if (currentTutorial != null)
             {
-                currentTutorial.StartWork();
+                currentTutorial.StartWork(0);
             }
         });
         // The play timer starts only after the intro ends.
@@ -1754,7 +1732,7 @@ public class BattleScreen : AY_ScreenView
         Hashtable hs = new Hashtable();
         // Tells step listeners whether the spelled word used the universal '*'.
         hs["hasUniversal"] = lastContext.lastWipeLetters.Contains("*") ? 1 : 0;
-        player.DecreaseStep(1, DataChangeType.eByNormalPlaying, hs);
+        player.DecreaseStep(1, DataChangeType.eByEliminating, hs);
     }
 
     /// <summary>
@@ -1768,7 +1746,7 @@ public class BattleScreen : AY_ScreenView
         }
         if (PlayerArchiveDataMngr.IsBombUnlocked)
         {
-            player.AddBombEnergy(num, DataChangeType.eByNormalPlaying);
+            player.AddBombEnergy(num, DataChangeType.eByEliminating);
         }
     }
 
@@ -2092,17 +2070,17 @@ public class BattleScreen : AY_ScreenView
             ArvhiveLevelProps eWordNumProp;
             if (realType == WordsBoxType.eL4_LIB)
             {
-                eWordNumProp = ArvhiveLevelProps.eWordL4Times;
+                eWordNumProp = ArvhiveLevelProps.eWordL4;
             }
             else if (realType == WordsBoxType.eL5_LIB)
             {
-                eWordNumProp = ArvhiveLevelProps.eWordL5Times;
+                eWordNumProp = ArvhiveLevelProps.eWordL5;
             }
             else
             {
                 // realType is only changed away from its starting type on the L6 fallback, so any
                 // other library that succeeds is also counted here as L6.
-                eWordNumProp = ArvhiveLevelProps.eWordL6Times;
+                eWordNumProp = ArvhiveLevelProps.eWordL6;
             }
             PlayerArchiveDataMngr.Instance.AddLevelData(levelInfo.levelID.ToString(),
                 eWordNumProp.ToString(), 1);
@@ -2389,7 +2367,7 @@ public class BattleScreen : AY_ScreenView
     /// </summary>
     public void OnStepsChanged(int newValue, int oldValue, DataChangeType type, Hashtable args)
     {
-        if (type == DataChangeType.eBuy)
+        if (type == DataChangeType.eByBuying)
         {
             leftSteps.text = newValue.ToString();
             // Five or fewer moves turn the counter red and show the warning copy.
@@ -2602,7 +2580,7 @@ public class BattleScreen : AY_ScreenView
     public void OnEnergyBombChanged(int newValue, int oldValue, DataChangeType type, Hashtable args)
     {
         int num = newValue / PersistentConfigData.BombFullEnergy;
-        if (type == DataChangeType.eByNormalPlaying && num > 0)
+        if (type == DataChangeType.eByEliminating && num > 0)
         {
             PlayerArchiveDataMngr.Instance.AddLevelData(levelInfo.levelID.ToString(), ArvhiveLevelProps.eGeneratedBombNum.ToString(),
                 num);
@@ -2882,7 +2860,7 @@ public class BattleScreen : AY_ScreenView
                     // video.
                     if (closeDetail == 1)
                     {
-                        player.AddSteps(5, DataChangeType.eBuy);
+                        player.AddSteps(5, DataChangeType.eByBuying);
                         if (!player.buyTimes.ContainsKey("booster_addmoves"))
                         {
                             player.buyTimes.Add("booster_addmoves", 0);
@@ -3802,9 +3780,9 @@ public class BattleScreen : AY_ScreenView
     /// </summary>
     public void OnBtnMusicClick(AY_Toggle target)
     {
-        AY_AudioMgr.musicMute = !target.isOn;
+        AudioHelper.musicMute = !target.isOn;
         AudioHelper.PlaySound("OnButtonClick", string.Empty);
-        if (!AY_AudioMgr.musicMute && !AY_AudioMgr.soundMute)
+        if (!AudioHelper.musicMute && !AudioHelper.soundMute)
         {
             AudioHelper.PlayMusic("MusicGame/2",string.Empty,true);
         }
@@ -3812,14 +3790,14 @@ public class BattleScreen : AY_ScreenView
 
     public void OnBtnSoundClick(AY_Toggle target)
     {
-        AY_AudioMgr.soundMute = !target.isOn;
-        if (!AY_AudioMgr.soundMute)
+        AudioHelper.soundMute = !target.isOn;
+        if (!AudioHelper.soundMute)
         {
             AudioHelper.PlaySound("OnButtonClick", string.Empty);
         }
         else
         {
-            AY_AudioMgr.StopSound();
+            AudioHelper.StopSound();
         }
     }
 
@@ -4199,7 +4177,7 @@ public class BattleScreen : AY_ScreenView
     /// </summary>
     public void ShowLongestHint(RewardVideoStatus state)
     {
-        if (state == RewardVideoStatus.Success)
+        if (state == RewardVideoStatus.Successed)
         {
             string word = GetLongestAnanswer();
             lastContext.lastLongestHint = word;

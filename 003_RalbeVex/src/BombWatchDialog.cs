@@ -53,11 +53,11 @@ public class BombWatchDialog : SYVORIX.UIFrame.AY_DialogView
             // layer. They are returned when it starts to exit.
             dialog.onAnimStateChanged.AddListener((int animState) =>
             {
-                if (animState == (int)SYVORIX.UIFrame.DialogAnimationState.PopEnterBegin)
+                if (animState == SYVORIX.UIFrame.AY_DialogView.ANIM_STATE_OPEN)
                 {
                     PopUpBtns();
                 }
-                else if (animState == (int)SYVORIX.UIFrame.DialogAnimationState.PopExitBegin)
+                else if (animState == SYVORIX.UIFrame.AY_DialogView.ANIM_STATE_CLOSE)
                 {
                     PopBackBtns();
                 }
@@ -127,7 +127,7 @@ public class BombWatchDialog : SYVORIX.UIFrame.AY_DialogView
     private void CallBack(RewardVideoStatus state)
     {
         // Any status other than success leaves the dialog open with no reward.
-        if (state == RewardVideoStatus.eSuccess)
+        if (state == RewardVideoStatus.Successed)
         {
             var levelDialog = viewManager.GetDialog("LevelPlayDialog") as LevelPlayDialog;
             RalbeVex.Public.AY_ItemMgr.ReceiveItem("item_bomb_by_watch", 1, 110, null, null);

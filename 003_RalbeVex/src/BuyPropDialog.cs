@@ -54,12 +54,12 @@ public class BuyPropDialog : AY_DialogView
             var dlg = viewManager.GetDialog("ShopDialog");
 
             dlg.onAnimStateChanged.AddListener((int animState) => {
-                if (animState == (int)AY_AnimState.EnterEnd)
+                if (animState == AY_DialogView.ANIM_STATE_OPENED)
                 {
                     PopUpBtns();
 
                 }
-                else if (animState == (int)AY_AnimState.ExitStart)
+                else if (animState == AY_DialogView.ANIM_STATE_CLOSE)
                 {
                     PopBackBtns();
                 }

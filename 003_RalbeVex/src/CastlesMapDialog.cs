@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using SYVORIX.UIFrame;
+using SYVORIX.AY_GridView;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using RalbeVex.Public;
@@ -89,7 +90,7 @@ public class CastlesMapDialog : AY_DialogView
 
     public void OnPackItemClick(int boardIdx, int packIdx)
     {
-        AY_AudioMgr.PlaySound("OnButtonClick");
+        AudioHelper.PlaySound("OnButtonClick");
     }
 
     protected override void OnBtnCloseDialogClick()

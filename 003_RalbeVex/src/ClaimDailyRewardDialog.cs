@@ -90,7 +90,7 @@ public class ClaimDailyRewardDialog : AY_DialogView
     void ClaimDaysUp()
     {
         // Granted before SIGN_DAYS is raised, so ItemInfo still resolves to the day being claimed.
-        GoodsManager.IncreaseGoods(ItemInfo.itemType, ItemInfo.itemCount, ResourceIncomeFrom.claimDailyReward, true);
+        GoodsManager.IncreaseGoods(ItemInfo.itemType, ItemInfo.itemCount, AY_ItemMgr.GET_ITEM_SOURCE_DAILY_GIFT, true);
 
         int signDays = AY_Data.GetInt("apprecorder", "SIGN_DAYS", 0);
         signDays++;

@@ -1,13 +1,14 @@
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
+using SYVORIX.UIFrame;
 
 public class ExtendedLayoutElement : LayoutElement, IPointerClickHandler, IEventSystemHandler
 {
 	private MainMenuManager owner;
 
 	[SerializeField]
-	public ViewType myType;
+	public AY_ViewType myType;
 
 	public ExtendedLayoutElement.OnLayoutElementClickHandler onClick;
 

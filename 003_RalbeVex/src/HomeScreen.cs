@@ -1353,7 +1353,7 @@ public class HomeScreen : AY_ScreenView
         tutorialMarks = new List<AY_TutorialMark>(gameObject.GetComponentsInChildren<AY_TutorialMark>());
         tutorialView = AddTutorial(tutprialType);
         // AddTutorial sets currentTutorial, so it is already the new tutorial here.
-        currentTutorial.StartWork();
+        currentTutorial.StartWork(0);
     }
 
     public void EnableStarChestBtn()

@@ -48,7 +48,7 @@ public class MagicTutorial : BaseTutorialDialog
             BattleScreen battle = screen as BattleScreen;
             // With no wand in stock, the magic energy is filled and the button enabled so the
             // player can still follow the tutorial.
-            if (AY_ItemMgr.GetItemCount(GameConst.Booster_Wand) <= 0)
+            if (AY_ItemMgr.GetItemCount(GameConst.ITEM_PROP_MAGIC) <= 0)
             {
                 battle.player.AddMagicEnergy(PersistentConfigData.MagicFullEnergy, DataChangeType.eByTutoiral);
                 battle.SetButtonState(battle.golden, ButtonState.enabled);

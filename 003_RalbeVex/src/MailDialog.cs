@@ -37,10 +37,10 @@ public class MailDialog : AY_DialogView {
 
     void InitAndReadMail ()
     {      
-        List<MailData> list = MailService.GetAllUnreadMail ();
+        List<AY_MailData> list = MailService.GetAllUnreadMail ();
        
         // Takes the last unread mail; with an empty list this index is -1 and throws.
-        MailData mailData = list [list.Count - 1];
+        AY_MailData mailData = list [list.Count - 1];
         // The mail is marked read before its rewards are granted.
         MailService.MarkMailAsRead (mailData);
 
@@ -55,7 +55,7 @@ public class MailDialog : AY_DialogView {
         this.onAnimStateChanged.RemoveListener (OnAnimStateChange);
     }
 
-    private void AddItems(MailData mailData)
+    private void AddItems(AY_MailData mailData)
     {
         infoText.text = mailData.message;
         List<ItemInfo> itemList = GetItemList (mailData);
@@ -92,7 +92,7 @@ public class MailDialog : AY_DialogView {
     /// Each action in the mail JSON is offered first to AY_Redeem and, if that does not handle it,
     /// to AY_BaseGameApp; a JSON parse error is logged and grants nothing.
     /// </summary>
-    public static void ReadMail (MailData mailData)
+    public static void ReadMail (AY_MailData mailData)
     {
         if (mailData != null && !string.IsNullOrEmpty (mailData.actions)) {
             SimpleJSON.JSONNode parsedAction = null;
@@ -123,7 +123,7 @@ public class MailDialog : AY_DialogView {
     /// Builds the displayed items from the same actions JSON that ReadMail grants from, keeping
     /// only well-formed get_item entries.
     /// </summary>
-    List<ItemInfo> GetItemList (MailData mailData)
+    List<ItemInfo> GetItemList (AY_MailData mailData)
     {
         List<ItemInfo> result = new List<ItemInfo>();
         if (mailData != null && !string.IsNullOrEmpty (mailData.actions)) {

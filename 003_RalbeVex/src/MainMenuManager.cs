@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
+using SYVORIX.UIFrame;
 
 /// <summary>
 /// Tracks which main menu element is selected and listens for clicks on the serialized elements.
@@ -83,7 +84,7 @@ public class MainMenuManager : MonoBehaviour
     /// This writes the field directly, so OnSelectedChanged is not raised. It also reads
     /// currentSelectedElement.myType, which needs a selection to exist already.
     /// </summary>
-    private void SelectAMenu(ViewType type)
+    private void SelectAMenu(AY_ViewType type)
     {
         if (currentSelectedElement.myType != type)
         {
@@ -98,7 +99,7 @@ public class MainMenuManager : MonoBehaviour
     /// <summary>
     /// Returns the first element whose type matches, or null if none does.
     /// </summary>
-    private ExtendedLayoutElement GetElementByType(ViewType type)
+    private ExtendedLayoutElement GetElementByType(AY_ViewType type)
     {
         for (int i = 0; i < myElements.Length; i++)
         {
@@ -110,7 +111,7 @@ public class MainMenuManager : MonoBehaviour
         return null;
     }
 
-    private void ShowAnElements(ViewType target)
+    private void ShowAnElements(AY_ViewType target)
     {
         ExtendedLayoutElement ele = GetElementByType(target);
         if (ele != null)
@@ -120,7 +121,7 @@ public class MainMenuManager : MonoBehaviour
         }
     }
 
-    private void HideAnElements(ViewType type)
+    private void HideAnElements(AY_ViewType type)
     {
         ExtendedLayoutElement ele = GetElementByType(type);
         if (ele != null)

@@ -100,7 +100,7 @@ public class OutOfLivesDialog : AY_DialogView {
 
 	void UpdateText ()
     {
-        int refillCost = HPMgr.Instance.GetItemConvert(GameConst.Item_Heart).coinCount;
+        int refillCost = HPMgr.Instance.GetItemConvert(GameConst.ITEM_PROP_HEART).coinCount;
 		SetTMPText (coinCountText,refillCost.ToString());
 
     }
@@ -113,7 +113,7 @@ public class OutOfLivesDialog : AY_DialogView {
 
     void OnBtnRefillClick ()
     {       
-        ItemConvert itemConvert = HPMgr.Instance.GetItemConvert (GameConst.Item_Heart);
+        ItemConvert itemConvert = HPMgr.Instance.GetItemConvert (GameConst.ITEM_PROP_HEART);
         // Too few coins opens the shop instead of buying.
         if (AY_ItemMgr.GetItemCount("item_coin") < itemConvert.coinCount)
         {
@@ -142,7 +142,7 @@ public class OutOfLivesDialog : AY_DialogView {
 
     private void RewardCallBack(RewardVideoStatus state)
     {
-        if (state == RewardVideoStatus.Success)
+        if (state == RewardVideoStatus.Successed)
         {
             AdsManager.ResetRewardTimerL();
             closeDetail = 3;

@@ -61,7 +61,7 @@ public class OutOfMovesDialog : AY_DialogView {
 
 	private void InitText ()
 	{
-		int addCost = HPMgr.Instance.GetItemConvert (GameConst.Booster_AddMoves, times).coinCount;
+		int addCost = HPMgr.Instance.GetItemConvert (GameConst.ITEM_PROP_ADD_MOVE, times).coinCount;
         SetTMPText (coinCountText, string.Format ("{0}", addCost));
 
         // The displayed move count is fixed at 3 and not read from the conversion data.
@@ -71,12 +71,12 @@ public class OutOfMovesDialog : AY_DialogView {
 
 	void OnBtnRefillClick ()
 	{
-		ItemConvert itemConvert = HPMgr.Instance.GetItemConvert (GameConst.Booster_AddMoves, times);
+		ItemConvert itemConvert = HPMgr.Instance.GetItemConvert (GameConst.ITEM_PROP_ADD_MOVE, times);
 		// Coin total must cover the cost, which depends on how many times moves were bought.
 		if (itemConvert.coinCount <= GoodsManager.coinCount) {
 			GoodsManager.DecreaseCoin (itemConvert.coinCount);
 			GoodsManager.IncreaseGoods (itemConvert.item.itemType, itemConvert.item.itemCount, 101, true);
-            LogBuyItemGTA(GameConst.Booster_AddMoves,itemConvert.item.itemCount,times);
+            LogBuyItemGTA(GameConst.ITEM_PROP_ADD_MOVE,itemConvert.item.itemCount,times);
 			
             // closeDetail 1 marks a coin purchase, 3 a watched ad, 2 a plain close.
             closeDetail = 1;
@@ -94,7 +94,7 @@ public class OutOfMovesDialog : AY_DialogView {
         dict.Add(ParamKey.item_id, id);
         dict.Add(ParamKey.item_num, num.ToString());
         dict.Add (ParamKey.level_id, PlayerArchiveDataMngr.Instance.GetLevelData (BattleScreen.instance.levelInfo.levelID.ToString(), ArvhiveLevelProps.eTryTimes.ToString(), "0"));
-        if(id == GameConst.Booster_AddMoves)
+        if(id == GameConst.ITEM_PROP_ADD_MOVE)
             dict.Add (ParamKey.use_times, times.ToString());
        
         GameApp.gtaService.LogEvent("item_buywithcoin",dict);
@@ -110,7 +110,7 @@ public class OutOfMovesDialog : AY_DialogView {
     
     private void CallBack(RewardVideoStatus state)
     {
-        if (state == RewardVideoStatus.Success)
+        if (state == RewardVideoStatus.Successed)
         {
             // No moves are granted here; the reward is left to whoever handles closeDetail 3.
             closeDetail = 3;

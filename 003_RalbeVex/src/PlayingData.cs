@@ -34,7 +34,10 @@ public enum DataChangeType
     /// <summary>
     /// 体力自动恢复
     /// </summary>
-    eReGenerate
+    eReGenerate,
+    eByRewardVideo, //看激励视频获得
+    eByTutoiral,    //教程赠送
+    eByBackDoor     //后门作弊
 };
 /// <summary>
 /// 玩家数据

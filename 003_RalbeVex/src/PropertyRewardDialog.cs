@@ -52,19 +52,19 @@ public class PropertyRewardDialog : AY_DialogView
         string desc = string.Empty;
         // An unlisted booster type yields " unlocked!" with an empty name.
         string info = "{0} unlocked!";
-        if(itemType == GameConst.Booster_Bomb)
+        if(itemType == GameConst.ITEM_PROP_BOMB)
         {
             desc = "Bomb";
         }
-        else if(itemType == GameConst.Booster_Power)
+        else if(itemType == GameConst.ITEM_PROP_UNIVERSAL_LETTER)
         {
             desc = "Magic Letter";
         }
-        else if(itemType == GameConst.Booster_Shuffle)
+        else if(itemType == GameConst.ITEM_PROP_SHUFFLE)
         {
             desc = "Shuffle";
         }
-        else if(itemType == GameConst.Booster_Wand)
+        else if(itemType == GameConst.ITEM_PROP_MAGIC)
         {
             desc = "Wand";
         }
@@ -76,19 +76,19 @@ public class PropertyRewardDialog : AY_DialogView
     {
         // Bomb and Magic Letter icons sit at y = 40, Shuffle and Wand at y = 30; other types keep
         // their position.
-        if(itemType == GameConst.Booster_Bomb)
+        if(itemType == GameConst.ITEM_PROP_BOMB)
         {
            m_Icon.SetLocalPosY(40);
         }
-        else if(itemType == GameConst.Booster_Power)
+        else if(itemType == GameConst.ITEM_PROP_UNIVERSAL_LETTER)
         {
             m_Icon.SetLocalPosY(40);
         }
-        else if(itemType == GameConst.Booster_Shuffle)
+        else if(itemType == GameConst.ITEM_PROP_SHUFFLE)
         {
             m_Icon.SetLocalPosY(30);
         }
-        else if(itemType == GameConst.Booster_Wand)
+        else if(itemType == GameConst.ITEM_PROP_MAGIC)
         {
             m_Icon.SetLocalPosY(30);
         }

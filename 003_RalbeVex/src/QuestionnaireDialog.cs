@@ -247,7 +247,7 @@ public class QuestionnaireDialog : AY_DialogView
         if (home)
         {
             int rewDiamondCount = reward;
-            GoodsManager.IncreaseCoin(rewDiamondCount, reason: 108);
+            GoodsManager.IncreaseCoin(rewDiamondCount, source: 108);
 
 			coinFlyAnim.destTrans = home.coinFlyAnim.destTrans;
 			coinFlyAnim.moreCoinBtn = home.coinFlyAnim.moreCoinBtn;

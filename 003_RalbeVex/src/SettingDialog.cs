@@ -62,8 +62,8 @@ public class SettingDialog : AY_DialogView
 
         SetCheatMode();
 
-        SoundToggle.isOn = !AY_AudioMgr.soundMute;
-        BGMToggle.isOn = !AY_AudioMgr.musicMute;
+        SoundToggle.isOn = !AudioHelper.soundMute;
+        BGMToggle.isOn = !AudioHelper.musicMute;
 
         SoundToggle.onClick.AddListener(OnSoundToggleClick);
         BGMToggle.onClick.AddListener(OnBGMToggleClick);
@@ -112,27 +112,27 @@ public class SettingDialog : AY_DialogView
 
     void OnSoundToggleClick(string name)
     {
-        AY_AudioMgr.soundMute = !SoundToggle.isOn;
+        AudioHelper.soundMute = !SoundToggle.isOn;
 
         // Plays the click only after unmuting, so turning sound on gives audible feedback.
-        if (!AY_AudioMgr.soundMute)
+        if (!AudioHelper.soundMute)
         {
             AudioHelper.PlaySound("OnButtonClick", string.Empty);
         }
         else
         {
-            AY_AudioMgr.StopSound();
+            AudioHelper.StopSound();
         }
     }
 
     void OnBGMToggleClick(string name)
     {
-        AY_AudioMgr.musicMute = !BGMToggle.isOn;
+        AudioHelper.musicMute = !BGMToggle.isOn;
 
         AudioHelper.PlaySound("OnButtonClick", string.Empty);
 
         // Music restarts only when both music and sound are unmuted.
-        if (!AY_AudioMgr.musicMute && !AY_AudioMgr.soundMute)
+        if (!AudioHelper.musicMute && !AudioHelper.soundMute)
         {
             AudioHelper.PlayMusic("MusicGame/1", string.Empty, true);
         }

@@ -36,7 +36,7 @@ public class SlotWatchDialog : AY_DialogView
     {
         // Only a finished video grants the item; skipped or failed states leave the dialog open
         // with nothing given.
-        if (state == RewardVideoStatus.FINISH)
+        if (state == RewardVideoStatus.Successed)
         {
             NormalClose();
             // The listener is added after NormalClose, so the slot item is rolled and the
@@ -87,18 +87,18 @@ public class SlotWatchDialog : AY_DialogView
         view.onAnimStateChanged.AddListener(
             (detail) =>
             {
-                if (detail == (int)STATE_ANIM.ANIM_ENTER)
+                if (detail == AY_DialogView.ANIM_STATE_OPENED)
                 {
                     // On enter the shop is raised to the tutorial layer and the home buttons pop
                     // up; exit-done returns the layer and exit-end puts the buttons back.
                     viewManager.PopupToLayer(view.transform, Layers.DlgTutorial, true, 0);
                     PopUpBtns();
                 }
-                else if (detail == (int)STATE_ANIM.ANIM_EXIT_DONE)
+                else if (detail == AY_DialogView.ANIM_STATE_CLOSE)
                 {
                     viewManager.BackToPreLayer(view.transform);
                 }
-                else if (detail == (int)STATE_ANIM.ANIM_EXIT_END)
+                else if (detail == AY_DialogView.ANIM_STATE_FINISHED)
                 {
                     PopBackBtns();
                     view.onAnimStateChanged.RemoveAllListeners();

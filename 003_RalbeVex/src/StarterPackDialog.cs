@@ -5,6 +5,7 @@ using RalbeVex.Public;
 using DG.Tweening;
 using UnityEngine.Events;
 using SYVORIX.UIFrame;
+using SYVORIX;
 using SelbeRix.Analytics;
 using SelbeRix.Common;
 using System.Collections.Generic;
@@ -163,7 +164,7 @@ public class StarterPackDialog : AY_DialogView
     protected override void OnAndroidBackClick() { }
 	protected override void OnBtnCloseDialogClick()
 	{
-		onBeginClose.Invoke((int)STATE_ANIM.ANIM_EXIT);
+		onBeginClose.Invoke(ANIM_STATE_CLOSE);
 		// The close effect depends on how the dialog was opened and whether it is the only dialog.
 		if (needDoHomeEnterAnim)
 		{
@@ -208,7 +209,7 @@ public class StarterPackDialog : AY_DialogView
                 view1.onAnimStateChanged.AddListener(
                     (detail) =>
                     {
-                        if (detail == (int)STATE_ANIM.ANIM_EXIT_DONE)
+                        if (detail == AY_DialogView.ANIM_STATE_CLOSE)
                         {
                             viewManager.CloseDialog(viewName, AY_EffectType.None);
                         }

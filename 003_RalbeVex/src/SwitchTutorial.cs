@@ -58,7 +58,7 @@ public class SwitchTutorial : BaseTutorialDialog
 		{
 			for (int i = 0; i < battleScreen.defaultLetterPosMatPos.Count; i++)
 			{
-				int cellId = battleScreen.defaultLetterPosMatPos[i];
+				string cellId = battleScreen.defaultLetterPosMatPos[i];
 				ToBeWipedBtnBehaviour objCell = battleScreen.cellLayout.cellButtons[cellId];
 				SwitchBox switchBox = objCell.GetComponentInChildren<SwitchBox>();
 				if (switchBox != null)

@@ -1,5 +1,6 @@
 using System;
 using SYVORIX.UIFrame;
+using RalbeVex.Public;
 using UnityEngine;
 using DG.Tweening;
 using TMPro;

@@ -130,8 +130,9 @@ namespace UnityEngine
             InvokePass();
             CoroutinePass(false);
             UpdatePass("LateUpdate");
-            CoroutinePass(true);
+            // As in Unity, objects destroyed in this frame are gone before the end of the frame.
             DestroyPass();
+            CoroutinePass(true);
             Input.EndFrame();
         }
 

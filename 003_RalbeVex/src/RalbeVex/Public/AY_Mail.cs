@@ -220,6 +220,18 @@ namespace RalbeVex.Public
         }
 
         /// <summary>
+        /// Marks the mail read and saves, without running its actions.
+        /// </summary>
+        internal static void MarkMailAsRead(AY_MailData mailData)
+        {
+            if (mailData != null)
+            {
+                mailData.mailStatus = MailStatus.Readed;
+                SaveMailDatas();
+            }
+        }
+
+        /// <summary>
         /// 会员邮件
         /// </summary>
         internal static bool UpdateMonthCardMailList(bool saveNow = false)

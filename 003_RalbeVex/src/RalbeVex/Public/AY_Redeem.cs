@@ -151,7 +151,7 @@ namespace RalbeVex.Public
 				{
 					if(actionJson["item_name"] != null && actionJson["value"] != null)
 					{
-						AY_ItemMgr.ReceiveItem(actionJson["item_name"].Value, actionJson["value"].AsInt, 5);
+						AY_ItemMgr.ReceiveItem(actionJson["item_name"].Value, actionJson["value"].AsInt, getItemSource);
 					}
 					// get_item counts as handled even when item_name or value is missing, so it
 					// never reaches the app.

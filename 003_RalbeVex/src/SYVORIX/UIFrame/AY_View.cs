@@ -417,7 +417,7 @@ namespace SYVORIX.UIFrame{
 								v.gameObject, true, effectArgs, OnEffectComplete);
 						}else{
 							AY_TransitionEffect.Transit (this.gameObject, v.gameObject, 
-								AY_TransitionEffect.EffectState.Enter, effectArgs, OnEffectComplete);
+								2, effectArgs, OnEffectComplete);
 						}
 					});
 
@@ -461,7 +461,7 @@ namespace SYVORIX.UIFrame{
 						this.gameObject, false, effectArgs, OnEffectComplete);
 				}else if(!effectArgs["effect"].ToString().Contains("Slide")){
 					AY_TransitionEffect.Transit (view.gameObject, this.gameObject,
-						AY_TransitionEffect.EffectState.Leave, effectArgs, OnEffectComplete);
+						1, effectArgs, OnEffectComplete);
 				}else{
 					OnEffectComplete (null);
 				}

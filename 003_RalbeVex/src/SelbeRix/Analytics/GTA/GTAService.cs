@@ -3,12 +3,13 @@
 // builds.
 using System.Collections.Generic;
 using System.Linq;
+using RalbeVex.Public;
 using SelbeRix.Common;
 using SelbeRix.Utils;
 
 namespace SelbeRix.Analytics.GTA
 {
-    public class GTAService : IAdsTrack
+    public class GTAService : IAdsTrack, IIAPTrack
     {
         public const string logTag = "gta";
 
@@ -75,6 +76,36 @@ namespace SelbeRix.Analytics.GTA
         public void LogAdClosed(string adType, string adProvider, string adTag, bool rewarded, bool isLastAdFailed)
         {
             Write("ad_closed", Params("ad_type", adType, "provider", adProvider, "tag", adTag, "rewarded", rewarded, "last_failed", isLastAdFailed));
+        }
+
+        public void LogIAPBegin(string itemKey, IDictionary<string, string> itemInfo, IAPMethod iapMethod, string developerPayload)
+        {
+            Write("iap_begin", Params("item", itemKey, "method", iapMethod, "payload", developerPayload).Concat(Info(itemInfo)));
+        }
+
+        public void LogIAPEnd(string itemKey, IDictionary<string, string> itemInfo, int iapResult, IAPMethod iapMethod, string iapDetail, string failReason, string developerPayload)
+        {
+            Write("iap_end", Params("item", itemKey, "result", iapResult, "method", iapMethod, "detail", iapDetail, "fail_reason", failReason, "payload", developerPayload).Concat(Info(itemInfo)));
+        }
+
+        public void LogIAPRestoreBegin()
+        {
+            Write("iap_restore_begin", null);
+        }
+
+        public void LogIAPRestoreEnd(bool success, string failReason)
+        {
+            Write("iap_restore_end", Params("success", success, "fail_reason", failReason));
+        }
+
+        public void LogIAPRestoreDone(string iapKey, bool isAuto, bool isConsumable, string iapDetail)
+        {
+            Write("iap_restore_done", Params("item", iapKey, "auto", isAuto, "consumable", isConsumable, "detail", iapDetail));
+        }
+
+        private static IEnumerable<KeyValuePair<string, string>> Info(IDictionary<string, string> itemInfo)
+        {
+            return itemInfo == null ? Enumerable.Empty<KeyValuePair<string, string>>() : itemInfo;
         }
 
         private static IEnumerable<KeyValuePair<string, string>> ByName(IDictionary<ParamKey, string> param)

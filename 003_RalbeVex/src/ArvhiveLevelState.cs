@@ -1,0 +1,7 @@
+/// <summary>
+/// State of a level in the archive, stored by name.
+/// </summary>
+public enum ArvhiveLevelState
+{
+    eActived
+}

@@ -1,0 +1,10 @@
+/// <summary>
+/// State of a day in the daily reward list.
+/// </summary>
+public enum DailyState
+{
+    Past,
+    Now,
+    Future,
+    Fullfil
+}

@@ -1,0 +1,12 @@
+/// <summary>
+/// What hit a letter cell.
+/// </summary>
+public enum HitSource
+{
+    eNone,
+    eSwipe,
+    eMagic,
+    eBomb,
+    eBombBonus,
+    eLastStepReward
+}

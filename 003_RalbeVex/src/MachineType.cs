@@ -1,0 +1,7 @@
+/// <summary>
+/// Kind of a level machine.
+/// </summary>
+public enum MachineType
+{
+    virtual_BubbleVer2
+}

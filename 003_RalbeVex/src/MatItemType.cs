@@ -1,0 +1,7 @@
+/// <summary>
+/// Board materials named by id.
+/// </summary>
+public enum MatItemType
+{
+    candy_donut
+}

@@ -1,0 +1,12 @@
+/// <summary>
+/// The six directions from a cell on the board.
+/// </summary>
+public enum MoveDirection
+{
+    eUp,
+    eDown,
+    eLeftUp,
+    eLeftDown,
+    eRightUp,
+    eRightDown
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Where a prop is put.
+/// </summary>
+public enum PropPutPositionType
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// When a prop can be used.
+/// </summary>
+public enum PropUseCondition
+{
+}

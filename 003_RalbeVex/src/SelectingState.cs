@@ -1,0 +1,6 @@
+/// <summary>
+/// State of a pending selection.
+/// </summary>
+public enum SelectingState
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// How a prop is used.
+/// </summary>
+public enum UsageType
+{
+}
