@@ -64,7 +64,7 @@ public class CastlesMapDialog : AY_DialogView
         m_GridView.autoItemEnterAnim = false;
         // Grid items carry 1-based chapter numbers; only the last one is flagged as the end
         // chapter.
-        var chapterMax = LevelsDataMngr.Instance.chapterInfo.Count;
+        var chapterMax = LevelsDataMngr.Instance.chapterInfoDic.Count;
         for (int i = 0; i < chapterMax; i++)
         {
             var itemData = new Hashtable();

@@ -1006,7 +1006,7 @@ public class HomeScreen : AY_ScreenView
         // int.Parse throws on text that is not a number. Values outside 1 to the level count are
         // ignored.
         int levelInteger = int.Parse(inputLevel.text);
-        if (LevelsDataMngr.Instance.levels.Count >= levelInteger && levelInteger > 0)
+        if (LevelsDataMngr.Instance.levelsDic.Count >= levelInteger && levelInteger > 0)
         {
             PlayerArchiveDataMngr.Instance.TopLevel = levelInteger;
             BattleScreen.currentSelectedLevel = levelInteger;

@@ -243,7 +243,7 @@ public class OutOfLivesDialog : AY_DialogView {
 
             if (shop) {
                                
-                viewManager.CloseDialog (shop, GetEffectParam ());
+                viewManager.CloseDialog (shop, GetEffectParam (null, null, DIALOG_CLOSE));
                 // The listener is added after the close call, so it fires only if the shop's close
                 // has not already finished.
                 shop.onClose.AddListener ((int detail) => {

@@ -64,7 +64,7 @@ public static class WordsUtilities {
 
     /// <summary>
     /// Only strings of exactly length letters count. When cocaLimited is false, the first
-    /// dictionary hit is returned. Otherwise the hit with the highest WordsLibManager.allWords
+    /// dictionary hit is returned. Otherwise the hit with the highest WordsLibManager.AllWords
     /// score wins.
     /// </summary>
     public static string GetMaxCocaAnswerWordsOfCombin(string combinstr, int length, Dictionary<string, float> dic, bool cocaLimited = true)
@@ -93,10 +93,10 @@ public static class WordsUtilities {
         int index = -1;
         for (int i = 0; i < targetList.Count; i++)
         {
-            // Reads allWords by indexer, so a word found in dic but missing from allWords throws.
-            if (WordsLibManager.Instance.allWords[targetList[i]] > value)
+            // Reads AllWords by indexer, so a word found in dic but missing from AllWords throws.
+            if (WordsLibManager.Instance.AllWords[targetList[i]] > value)
             {
-                value = WordsLibManager.Instance.allWords[targetList[i]];
+                value = WordsLibManager.Instance.AllWords[targetList[i]];
                 index = i;
             }
         }

@@ -1,8 +1,13 @@
 // Stand-in for the OpenIAB billing plug-in: a store that answers unpaid. Billing is reported
 // supported, the inventory holds nothing owned, and every purchase fails, unless a test hands in
 // the purchase to report (SucceedNextPurchase) or the purchases the player owns (AddOwnedPurchase).
-// Every answer arrives as an OpenIABEventManager event in the next frame.
+// Every answer arrives as an OpenIABEventManager event in the next frame. With VERIFY_EVERYTHING,
+// a purchase whose signature does not verify against the store key given at init is refused, and
+// is left out of the inventory.
+using System;
 using System.Collections.Generic;
+using System.Security.Cryptography;
+using System.Text;
 using UnityEngine;
 
 namespace OnePF
@@ -14,6 +19,7 @@ namespace OnePF
         private const string PURCHASE_FAILED_MESSAGE = "Error: no store on this device, nothing was paid";
 
         private static bool debugLogging;
+        private static Options initOptions;
         private static readonly Dictionary<string, Dictionary<string, string>> skuMap = new Dictionary<string, Dictionary<string, string>>();
         private static readonly List<Purchase> succeedingPurchases = new List<Purchase>();
         private static readonly List<Purchase> ownedPurchases = new List<Purchase>();
@@ -53,6 +59,7 @@ namespace OnePF
         public static void init(Options options)
         {
             Log("init, preferred stores: " + (options == null || options.prefferedStoreNames == null ? "" : string.Join(",", options.prefferedStoreNames)));
+            initOptions = options;
             OpenIABEventManager.Post(OpenIABEventManager.RaiseBillingSupported);
         }
 
@@ -61,7 +68,7 @@ namespace OnePF
             Log("queryInventory " + (skus == null ? 0 : skus.Length) + " skus");
             OpenIABEventManager.Post(() =>
             {
-                Inventory inventory = new Inventory(new List<SkuDetails>(), new List<Purchase>(ownedPurchases));
+                Inventory inventory = new Inventory(new List<SkuDetails>(), ownedPurchases.FindAll(Verified));
                 OpenIABEventManager.RaiseQueryInventorySucceeded(inventory);
             });
         }
@@ -103,11 +110,46 @@ namespace OnePF
             if (purchase != null)
             {
                 succeedingPurchases.Remove(purchase);
+                if (!Verified(purchase))
+                {
+                    OpenIABEventManager.Post(() => OpenIABEventManager.RaisePurchaseFailed(PURCHASE_FAILED_CODE, "Signature verification failed"));
+                    return;
+                }
                 OpenIABEventManager.Post(() => OpenIABEventManager.RaisePurchaseSucceeded(purchase));
                 return;
             }
 
             OpenIABEventManager.Post(() => OpenIABEventManager.RaisePurchaseFailed(PURCHASE_FAILED_CODE, PURCHASE_FAILED_MESSAGE));
+        }
+
+        /// <summary>
+        /// True unless the options ask to verify everything and the purchase's signature does not
+        /// verify (RSA, PKCS#1 v1.5 over SHA-1) against the Google store key.
+        /// </summary>
+        private static bool Verified(Purchase purchase)
+        {
+            if (initOptions == null || initOptions.verifyMode != OptionsVerifyMode.VERIFY_EVERYTHING)
+            {
+                return true;
+            }
+            string key;
+            if (initOptions.storeKeys == null || !initOptions.storeKeys.TryGetValue(OpenIAB_Android.STORE_GOOGLE, out key))
+            {
+                return false;
+            }
+            try
+            {
+                using (RSA rsa = RSA.Create())
+                {
+                    rsa.ImportSubjectPublicKeyInfo(Convert.FromBase64String(key), out _);
+                    return rsa.VerifyData(Encoding.UTF8.GetBytes(purchase.OriginalJson ?? ""), Convert.FromBase64String(purchase.Signature ?? ""),
+                        HashAlgorithmName.SHA1, RSASignaturePadding.Pkcs1);
+                }
+            }
+            catch (Exception)
+            {
+                return false;
+            }
         }
 
         private static void Log(string message)

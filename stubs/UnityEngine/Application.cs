@@ -34,6 +34,12 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>The game's data folder: the folder of the built program, which holds Resources.</summary>
+        public static string dataPath
+        {
+            get { return AppContext.BaseDirectory; }
+        }
+
         /// <summary>The StreamingAssets folder beside the built program.</summary>
         public static string streamingAssetsPath
         {
