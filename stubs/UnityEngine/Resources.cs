@@ -186,7 +186,7 @@ namespace UnityEngine
             }
             else if (assetType == typeof(GameObject))
             {
-                asset = Placeholder.LoadPrefab(name);
+                asset = Placeholder.LoadPrefab(name, File.ReadAllText(file));
             }
             else if (assetType == typeof(Sprite))
             {

@@ -8,6 +8,7 @@ using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
 using OnePF;
+using RalbeVex.Host;
 using RalbeVex.Public;
 using SelbeRix.Analytics;
 using SelbeRix.Analytics.GTA;
@@ -39,8 +40,9 @@ namespace RalbeVex.Tests
             }
             typeof(AY_EventDispatcher).GetField("instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
             Restart(typeof(AY_Data), typeof(AY_IAPMgr), typeof(AY_ItemMgr), typeof(AY_Mail), typeof(AY_MonthCard));
-            GameAnalytics.Init(new GTAService(), null);
-            ViewRootScene.Build("");
+            GameApp.gtaService = new GTAService();
+            GameAnalytics.Init(GameApp.gtaService, null);
+            Scene.BuildViewRoot("");
             AY_Data.SetString("appcfg", "google_key", Convert.ToBase64String(storeKey.ExportSubjectPublicKeyInfo()));
         }
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using RalbeVex.Host;
 using SYVORIX;
 using SYVORIX.AY_GridView;
 using SYVORIX.UIFrame;
@@ -56,7 +57,7 @@ namespace RalbeVex.Tests
         public void GotoScreenRunsTheLifecycleInOrderAndUnloadsThePreviousScreen(bool withEffect)
         {
             Prefab("Screens", Screen).AddComponent<LifecycleRecorder>();
-            AY_ViewManager manager = ViewRootScene.Build(Screen);
+            AY_ViewManager manager = Scene.BuildViewRoot(Screen);
             PlayerLoop.Frames(1);
             AY_ScreenView first = manager.GetCurrScreen();
             List<string> firstCalls = first.GetComponent<LifecycleRecorder>().calls;
@@ -86,7 +87,7 @@ namespace RalbeVex.Tests
         [Fact]
         public void DialogsStackModallyAndCloseFromTheTop()
         {
-            AY_ViewManager manager = ViewRootScene.Build(Screen);
+            AY_ViewManager manager = Scene.BuildViewRoot(Screen);
             manager.PopupDialog(LowerDialog);
             manager.PopupDialog(TopDialog);
             PlayerLoop.Frames(1);
@@ -119,7 +120,7 @@ namespace RalbeVex.Tests
         [Fact]
         public void AndroidBackClosesTheTopDialogOnly()
         {
-            AY_ViewManager manager = ViewRootScene.Build(Screen);
+            AY_ViewManager manager = Scene.BuildViewRoot(Screen);
             manager.PopupDialog(LowerDialog);
             manager.PopupDialog(TopDialog);
             PlayerLoop.Seconds(0.5f);
@@ -144,7 +145,7 @@ namespace RalbeVex.Tests
         public void PressingBtnXCallsTheViewsOnBtnXClickWhileTheButtonIsInteractable()
         {
             Prefab("Dialogs", TopDialog).transform.Find("btn_OK").gameObject.GetComponent<AY_Button>();
-            AY_ViewManager manager = ViewRootScene.Build(Screen);
+            AY_ViewManager manager = Scene.BuildViewRoot(Screen);
             manager.PopupDialog(TopDialog);
             PlayerLoop.Frames(1);
             AY_Button ok = manager.GetDialog(TopDialog).transform.Find("btn_OK").GetComponent<AY_Button>();
@@ -166,7 +167,7 @@ namespace RalbeVex.Tests
         [Fact]
         public void AMissingPrefabThrows()
         {
-            AY_ViewManager manager = ViewRootScene.Build(Screen);
+            AY_ViewManager manager = Scene.BuildViewRoot(Screen);
 
             Exception e = Assert.ThrowsAny<Exception>(() => manager.PopupDialog("NoSuchDialog"));
             Assert.Contains("Prefabs/Dialogs/NoSuchDialog", e.Message);
@@ -175,7 +176,7 @@ namespace RalbeVex.Tests
         [Fact]
         public void PopupToLayerRaisesAnObjectAndBackToPreLayerRestoresIt()
         {
-            AY_ViewManager manager = ViewRootScene.Build(Screen);
+            AY_ViewManager manager = Scene.BuildViewRoot(Screen);
             Transform raised = new GameObject("Mark").transform;
             raised.SetParent(manager.GetCurrScreen().transform);
             Transform layered = manager.GetLayer("dialog").transform;
