@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Reflection;
 using SYVORIX;
 using SYVORIX.UIFrame;
 using TMPro;
@@ -13,7 +14,8 @@ namespace RalbeVex.Host
 {
     /// <summary>
     /// The game's start: builds the scene, runs frames, and plays the player's part from commands
-    /// on standard input, one a line: tap NAME, down NAME, enter NAME, up, back, wait S, show, quit.
+    /// on standard input, one a line: tap NAME, type NAME TEXT, down NAME, enter NAME, up, back,
+    /// wait S, show, quit.
     /// </summary>
     public static class Program
     {
@@ -23,6 +25,8 @@ namespace RalbeVex.Host
 
         public static void Main()
         {
+            // The random generator starts from a fixed seed, so the same commands play the same game.
+            UnityEngine.Random.InitState(1);
             Scene.Build();
             PlayerLoop.Seconds(3f);
             string line;
@@ -43,6 +47,15 @@ namespace RalbeVex.Host
                 }
                 Console.WriteLine(Run(words[0], arg));
                 PlayerLoop.Frames(FramesAfterCommand);
+                // As the phone does when the game calls Application.Quit: the app is paused and
+                // closed, and the program ends.
+                if (Application.quitRequested)
+                {
+                    Console.WriteLine("the game quit");
+                    PlayerLoop.ApplicationPause(true);
+                    PlayerLoop.ApplicationQuit();
+                    return;
+                }
             }
         }
 
@@ -71,8 +84,10 @@ namespace RalbeVex.Host
                     return "ok";
                 case "show":
                     return Show();
+                case "type":
+                    return Type(arg);
                 default:
-                    return "commands: tap NAME, down NAME, enter NAME, up, back, wait S, show, quit";
+                    return "commands: tap NAME, type NAME TEXT, down NAME, enter NAME, up, back, wait S, show, quit";
             }
         }
 
@@ -110,11 +125,26 @@ namespace RalbeVex.Host
 
         /// <summary>
         /// Clicks NAME; where the top view's blank prefab lacks it, a button of that name on the
-        /// view is pressed, and the view routes it as its own buttons.
+        /// view is pressed, and the view routes it as its own buttons. A tutorial shown in the view
+        /// whose blank prefab lacks its own button takes the press first, where it has the handler
+        /// the view's naming rule gives (btn_Continue: OnBtnContinueClick), as its button was wired.
         /// </summary>
         static string Tap(string name)
         {
             GameObject target = FindActive(name);
+            if (target != null && target.GetComponent<IPointerClickHandler>() == null && target.GetComponent<IPointerDownHandler>() != null)
+            {
+                // What takes a press and its release but no click, such as a rating star, gets both.
+                ExecuteEvents.Execute(target, new PointerEventData(EventSystem.current), ExecuteEvents.pointerDownHandler);
+                ExecuteEvents.Execute(target, new PointerEventData(EventSystem.current), ExecuteEvents.pointerUpHandler);
+                return "tapped " + name;
+            }
+            AY_View top = AY_ViewManager.main.GetCurrScreenOrDialog();
+            if (target == null && top != null && top.GetComponentsInChildren<Transform>(true).Any(t => t.name == name))
+            {
+                // The view has the object but does not show it, so nothing can be pressed there.
+                return name + " is not shown";
+            }
             GameObject stand = null;
             if (target == null || target.GetComponent<IPointerClickHandler>() == null)
             {
@@ -125,7 +155,17 @@ namespace RalbeVex.Host
                 }
                 stand = new GameObject(name);
                 stand.AddComponent<RectTransform>().SetParent(view.transform, false);
-                stand.AddComponent<AY_Button>().onClick.AddListener(b => view.SendMessage("OnActionBtnClick", b));
+                string handler = "OnBtn" + ButtonTail(name) + "Click";
+                BaseTutorialDialog tutorial = view.GetComponentsInChildren<BaseTutorialDialog>()
+                    .LastOrDefault(t => t.GetType().GetMethod(handler, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) != null);
+                if (tutorial != null)
+                {
+                    stand.AddComponent<AY_Button>().onClick.AddListener(b => tutorial.SendMessage(handler));
+                }
+                else
+                {
+                    stand.AddComponent<AY_Button>().onClick.AddListener(b => view.SendMessage("OnActionBtnClick", b));
+                }
                 target = stand;
             }
             AY_Button[] buttons = target.GetComponents<AY_Button>();
@@ -136,6 +176,36 @@ namespace RalbeVex.Host
                 UnityEngine.Object.Destroy(stand);
             }
             return answer;
+        }
+
+        /// <summary>Types TEXT into the active input field NAME, as the phone's keyboard does.</summary>
+        static string Type(string arg)
+        {
+            string[] words = arg.Split(new[] { ' ' }, 2, StringSplitOptions.RemoveEmptyEntries);
+            GameObject target = words.Length > 0 ? FindActive(words[0]) : null;
+            InputField field = target == null ? null : target.GetComponent<InputField>();
+            if (field == null)
+            {
+                return "no input field " + arg;
+            }
+            field.text = words.Length > 1 ? words[1] : "";
+            return "typed " + field.text;
+        }
+
+        /// <summary>The part of a button's name that AY_UIView puts in its handler's name: btn_continue gives Continue.</summary>
+        static string ButtonTail(string name)
+        {
+            string n = name;
+            if (n.Length >= 4 && n.Substring(0, 4).ToLower() == "btn_")
+            {
+                n = n.Substring(4);
+            }
+            else if (n.Length >= 3 && n.Substring(0, 3).ToLower() == "btn")
+            {
+                n = n.Substring(3);
+            }
+            n = n.Replace("btn", string.Empty).Replace("Btn", string.Empty);
+            return n.Length > 0 ? n.Substring(0, 1).ToUpper() + n.Substring(1) : n;
         }
 
         static ToBeWipedBtnBehaviour Letter(string name)
@@ -196,7 +266,9 @@ namespace RalbeVex.Host
             return "up";
         }
 
-        /// <summary>The open views and the texts they show; in a level, the board's letters too.</summary>
+        /// <summary>
+        /// The open views with the tutorials and texts they show; in a level, the board's letters too.
+        /// </summary>
         static string Show()
         {
             List<string> lines = new List<string>();
@@ -205,6 +277,10 @@ namespace RalbeVex.Host
                 lines.Add((view is AY_DialogView ? "dialog " : view is AY_HudView ? "hud " : "screen ") + view.viewName);
                 foreach (Component c in view.GetComponentsInChildren<Component>())
                 {
+                    if (c is BaseTutorialDialog)
+                    {
+                        lines.Add("  tutorial " + c.name);
+                    }
                     string text = c is Text ? ((Text)c).text : c is TMP_Text ? ((TMP_Text)c).text : null;
                     if (!string.IsNullOrEmpty(text) && !(c is TMP_Text && c.GetComponentInParent<ToBeWipedBtnBehaviour>() != null))
                     {
@@ -217,7 +293,7 @@ namespace RalbeVex.Host
             {
                 IEnumerable<string> cells = battle.cellLayout.GetComponentsInChildren<ToBeWipedBtnBehaviour>()
                     .Where(c => c.letter != null && !string.IsNullOrEmpty(c.letter.text))
-                    .Select(c => c.position + "=" + c.letter.text);
+                    .Select(c => c.position + "=" + c.letter.text + (c.GetCollection().Length > 0 ? "(" + c.GetCollection() + ")" : ""));
                 lines.Add("  board: " + string.Join(" ", cells));
             }
             return string.Join(Environment.NewLine, lines);

@@ -68,6 +68,8 @@ namespace RalbeVex.Host
             canvasRect.sizeDelta = new Vector2(Screen.width, Screen.height);
             Canvas canvas = canvasObject.AddComponent<Canvas>();
             canvasObject.AddComponent<GraphicRaycaster>();
+            // The canvas is drawn by the scene's camera, which maps the finger into the canvas.
+            canvas.worldCamera = new GameObject("Main Camera").AddComponent<Camera>();
 
             GameObject root = new GameObject("ViewManager");
             root.tag = "viewroot";

@@ -1,3 +1,4 @@
+using RalbeVex.Public;
 using UnityEngine;
 
 /// <summary>
@@ -5,7 +6,8 @@ using UnityEngine;
 /// ("MusicGame/1", "BattleScreen/coin_fly"), inside folder when one is given. Short sounds play
 /// over each other, a long sound plays alone and StopSound ends it, and one piece of music plays
 /// at a time. soundMute keeps sounds from playing; musicMute silences the music, which goes on
-/// playing unheard so it is heard again when unmuted.
+/// playing unheard so it is heard again when unmuted. Both switches are kept in the "sys" store,
+/// so they last from one run to the next.
 /// </summary>
 public static class AudioHelper
 {
@@ -17,15 +19,15 @@ public static class AudioHelper
     static AudioSource longSoundSource;
     static MusicFader musicFader;
 
-    static bool _musicMute = false;
-    static bool _soundMute = false;
+    const string KEY_MUSIC_MUTE = "music_mute";
+    const string KEY_SOUND_MUTE = "sound_mute";
 
     public static bool musicMute
     {
-        get { return _musicMute; }
+        get { return AY_Data.GetBool("sys", KEY_MUSIC_MUTE); }
         set
         {
-            _musicMute = value;
+            AY_Data.SetBool("sys", KEY_MUSIC_MUTE, value, true);
             CheckSources();
             musicSource.mute = value;
         }
@@ -33,8 +35,8 @@ public static class AudioHelper
 
     public static bool soundMute
     {
-        get { return _soundMute; }
-        set { _soundMute = value; }
+        get { return AY_Data.GetBool("sys", KEY_SOUND_MUTE); }
+        set { AY_Data.SetBool("sys", KEY_SOUND_MUTE, value, true); }
     }
 
     public static void Init()
@@ -56,7 +58,7 @@ public static class AudioHelper
             longSoundSource = audioObject.AddComponent<AudioSource>();
             musicFader = audioObject.AddComponent<MusicFader>();
             musicFader.enabled = false;
-            musicSource.mute = _musicMute;
+            musicSource.mute = musicMute;
         }
     }
 
@@ -73,7 +75,7 @@ public static class AudioHelper
 
     public static void PlaySound(string name, string folder = "")
     {
-        if (_soundMute)
+        if (soundMute)
         {
             return;
         }
@@ -90,7 +92,7 @@ public static class AudioHelper
     /// </summary>
     public static void PlayLongSound(string name, string folder = "")
     {
-        if (_soundMute)
+        if (soundMute)
         {
             return;
         }

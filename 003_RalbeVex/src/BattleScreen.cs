@@ -879,9 +879,9 @@ public class BattleScreen : AY_ScreenView
             for (int i = 0; i < collectionTargets.Count; i++)
             {
                 // Each slot needs an "<id>_group" sprite, and each item's slot is renamed to its
-                // id.
+                // id. The slot was just hidden above, so its label is looked up among inactive objects.
                 collectionTargets[i].sprite = SpriteDataMngr.Instance.allSprites[collections[i] + "_group"];
-                usedCollectedPos.Add(collections[i], collectionTargets[i].GetComponentInChildren<TextMeshProUGUI>());
+                usedCollectedPos.Add(collections[i], collectionTargets[i].GetComponentInChildren<TextMeshProUGUI>(true));
                 usedCollectedPos[collections[i]].text = player.mostUrgentMission.leftCollections[collections[i]].ToString();
                 usedCollectedAnim.Add(collections[i], collectionAnimTargets[i]);
                 collectionTargets[i].gameObject.SetActive(true);

@@ -897,8 +897,8 @@ public class HomeScreen : AY_ScreenView
         if (CanPopDailyRewardDlg())
         {
             // If the daily reward dialog is already open, the claim dialog pops now. Otherwise it
-            // waits for the daily dialog to close. This runs every second until a level starts,
-            // because of the repeating invoke.
+            // waits for the daily dialog to close, unless today was claimed meanwhile. This runs
+            // every second until a level starts, because of the repeating invoke.
             if (HasDailyRewardDlg())
             {
                 viewManager.PopupDialog("ClaimDailyRewardDialog", GetEffectParam("ClaimDailyRewardDialog", null, DIALOG_OPEN), null);
@@ -910,7 +910,7 @@ public class HomeScreen : AY_ScreenView
                 view.onAnimStateChanged.AddListener((detail) =>
                 {
 
-                    if (detail == AY_DialogView.ANIM_STATE_CLOSE)
+                    if (detail == AY_DialogView.ANIM_STATE_CLOSE && CanPopDailyRewardDlg())
                     {
                         viewManager.PopupDialog("ClaimDailyRewardDialog", GetEffectParam("ClaimDailyRewardDialog", null, DIALOG_OPEN), null);
                     }

@@ -1,6 +1,8 @@
 // Stand-in for the Facebook SDK: a sign-in service with one local user. Init succeeds, a log-in
 // succeeds for the user with id 100000000000001, and log-out clears it. Answers reach the
-// callbacks in the next frame; LogOut takes effect at once.
+// callbacks in the next frame; LogOut takes effect at once. The environment variable
+// RALBEVEX_FB_FAILED_LOGINS=N makes the first N log-ins of the run fail, as when the player
+// declines the sign-in.
 using System;
 using System.Collections.Generic;
 
@@ -13,6 +15,7 @@ namespace Facebook.Unity
 
         private static bool failNextLogIn;
         private static string nextLogInError;
+        private static int declinedLogIns;
 
         public static bool IsInitialized { get; private set; }
 
@@ -49,6 +52,13 @@ namespace Facebook.Unity
             string error = nextLogInError;
             failNextLogIn = false;
             nextLogInError = null;
+            int toDecline;
+            if (!fail && int.TryParse(Environment.GetEnvironmentVariable("RALBEVEX_FB_FAILED_LOGINS"), out toDecline) && declinedLogIns < toDecline)
+            {
+                declinedLogIns++;
+                fail = true;
+                error = "The user declined the log-in";
+            }
 
             FacebookCallbacks.Post(() =>
             {

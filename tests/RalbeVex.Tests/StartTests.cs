@@ -35,7 +35,7 @@ namespace RalbeVex.Tests
 
         // A new run of the program: no objects, and every static of the game as the runtime first
         // made it.
-        private static void Restart()
+        internal static void Restart()
         {
             PlayerLoop.Reset();
             List<Type> types = new List<Type>();

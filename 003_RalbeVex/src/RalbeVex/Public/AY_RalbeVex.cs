@@ -1,5 +1,6 @@
 using System;
 using SelbeRix.IAP;
+using SelbeRix.Utils;
 using RalbeVex.Private;
 
 namespace RalbeVex.Public
@@ -11,15 +12,16 @@ namespace RalbeVex.Public
 	public static class AY_RalbeVex
 	{
 		/// <summary>
-		/// Starts the items, the store (which then delivers purchases left undelivered), the mail
-		/// and the notifications.
+		/// Reads the app's parameters (when and how often interstitials show), then starts the
+		/// items, the store (which then delivers purchases left undelivered) and the
+		/// notifications; the mail starts with its service (MailService.Init).
 		/// </summary>
 		public static void Init()
 		{
+			AY_Data.AddResourceCategory("appparams", "Data/appparams");
 			IAPService.Init(true);
 			AY_ItemMgr.Init();
 			AY_IAPMgr.Init();
-			AY_Mail.Init();
 			AY_Notification.Init();
 		}
 
@@ -33,10 +35,12 @@ namespace RalbeVex.Public
 		}
 
 		/// <summary>
-		/// Opens the game's page in the store for rating.
+		/// Opens the game's page in the store for rating; the store is not part of the game, so the
+		/// request is also written to the log under the tag "rate".
 		/// </summary>
 		public static void RateApp()
 		{
+			Debugger.Log("rate", "RateApp " + AY_Data.GetString("appcfg", "aid", string.Empty));
 			AY_Android.GetCurrentActivity().CallStatic("RateApp", AY_Data.GetString("appcfg", "aid", string.Empty));
 		}
 

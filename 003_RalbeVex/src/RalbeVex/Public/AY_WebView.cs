@@ -1,4 +1,7 @@
+// Stands in for the support web page the phone opens: the request is handed to the activity and
+// written to the log under the tag "webview".
 using SimpleJSON;
+using SelbeRix.Utils;
 
 namespace RalbeVex.Public
 {
@@ -17,6 +20,7 @@ namespace RalbeVex.Public
 			info["ver"] = AY_Data.GetString("appcfg", "ver", string.Empty);
 			info["did"] = AY_Utils.GetDeviceId();
 			info["device_model"] = UnityEngine.SystemInfo.deviceModel;
+			Debugger.Log("webview", "ShowSupport " + info.ToString());
 			AY_Android.GetCurrentActivity().CallStatic("ShowSupport", info.ToString());
 		}
 	}

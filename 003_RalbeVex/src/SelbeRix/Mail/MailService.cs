@@ -11,12 +11,13 @@ namespace SelbeRix.Mail
         private static IMailDelegate mailDelegate;
 
         /// <summary>
-        /// The delegate is told each time AY_Mail reports new mail.
+        /// The delegate is told each time AY_Mail reports new mail, from the inbox's start on.
         /// </summary>
         public static void Init(IMailDelegate mailDelegate)
         {
             MailService.mailDelegate = mailDelegate;
             AY_EventDispatcher.Instance.AddListener(AY_Mail.EVENT_RECEIVE_MAIL, OnReceiveMail);
+            AY_Mail.Init();
         }
 
         public static List<AY_MailData> GetAllUnreadMail()
