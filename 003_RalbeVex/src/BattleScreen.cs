@@ -348,7 +348,7 @@ public class BattleScreen : AY_ScreenView
                     exceptionCandies.Add(tutorial.posIndex[i], tutorial.posCandies[i]);
                 }
             }
-            if (tutorial.posCandies != null && tutorial.posLetters.Count > 0)
+            if (tutorial.posLetters != null && tutorial.posLetters.Count > 0)
             {
                 exceptionLettes = new Dictionary<string, string>();
                 for (int i = 0; i < tutorial.posLetters.Count; i++)

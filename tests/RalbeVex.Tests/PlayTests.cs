@@ -119,7 +119,8 @@ namespace RalbeVex.Tests
             Assert.Equal(1, battle.levelInfo.levelID);
             Assert.Equal("AEHRST", string.Concat(battle.letterBtnBehaviours.Select(b => b.letter.text).OrderBy(l => l)));
             Assert.Equal("20", battle.leftSteps.text);
-            Assert.All(battle.letterBtnBehaviours, b => Assert.Contains(b.GetCollection(), battle.levelInfo.candys));
+            Assert.Equal(5, battle.player.mostUrgentMission.leftCollections["candy_yellow"]);
+            Assert.All(battle.letterBtnBehaviours, b => Assert.True(battle.levelInfo.allowedCandys.ContainsKey(b.GetCollection()), b.GetCollection()));
             Assert.Equal(4, HPMgr.GetItemHeartCount());
         }
 
@@ -212,7 +213,7 @@ namespace RalbeVex.Tests
         public void CollectingTheCandiesWinsAndHomeMovesOnToTheNextLevel()
         {
             BattleScreen battle = Play(StartAt(1));
-            for (int i = 0; i < 20 && battle.player.mostUrgentMission.leftCollections["candy_yellow"] > 0; i++)
+            for (int i = 0; i < 20 && battle.player.mostUrgentMission.leftCollections.ContainsKey("candy_yellow"); i++)
             {
                 Swipe(BestWord(battle, "candy_yellow"));
             }

@@ -8,6 +8,7 @@ using RalbeVex.Public;
 using SimpleJSON;
 using SYVORIX.UIFrame;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -252,36 +253,96 @@ namespace RalbeVex.Tests
             home = StartAgain();
             Assert.Empty(home.GetComponentsInChildren<BaseTutorialDialog>());
         }
-            [Theory]
-        [InlineData(2)]
-        [InlineData(5)]
-        [InlineData(7)]
-        [InlineData(8)]
-        [InlineData(9)]
-        [InlineData(10)]
-        [InlineData(13)]
-        [InlineData(25)]
-        public void ProbeLevel(int level)
+            private static BattleScreen StartLevel(HomeScreen home, int level)
+        {
+            PlayerArchiveDataMngr.Instance.TopLevel = level;
+            BattleScreen.currentSelectedLevel = level;
+            AY_ViewManager.main.LoadingMask(() => AY_ViewManager.main.GotoScreenForwardNone("BattleScreen"));
+            PlayerLoop.Seconds(2f);
+            return Assert.IsType<BattleScreen>(AY_ViewManager.main.GetCurrScreen());
+        }
+
+        // The finger goes down on the word's first letter, over the others and up, as the host's
+        // down/enter/up do.
+        private static void Swipe(BattleScreen battle, string word)
+        {
+            List<ToBeWipedBtnBehaviour> cells = new List<ToBeWipedBtnBehaviour>();
+            foreach (char c in word)
+            {
+                cells.Add(battle.letterBtnBehaviours.First(b => b.letter.text == c.ToString() && !cells.Contains(b)));
+            }
+            PointerEventData pointer = new PointerEventData(EventSystem.current);
+            Input.SetMousePosition(cells[0].transform.position);
+            Input.SetMouseButton(0, true);
+            ExecuteEvents.Execute(cells[0].gameObject, pointer, ExecuteEvents.pointerDownHandler);
+            for (int i = 1; i < cells.Count; i++)
+            {
+                Input.SetMousePosition(cells[i].transform.position);
+                ExecuteEvents.Execute(cells[i - 1].gameObject, pointer, ExecuteEvents.pointerExitHandler);
+                ExecuteEvents.Execute(cells[i].gameObject, pointer, ExecuteEvents.pointerEnterHandler);
+            }
+            ExecuteEvents.Execute(cells[0].gameObject, pointer, ExecuteEvents.pointerUpHandler);
+            Input.SetMouseButton(0, false);
+            PlayerLoop.Frames(2);
+        }
+
+        [Fact]
+        public void TheFirstLevelsHandTutorialShowsTheWordThenGuidesThePlayersOwnMoves()
         {
             HomeScreen home = Start();
             Tutorial<WelcomeTutorial>(home).OnBtnContinueClick();
             PlayerLoop.Seconds(1f);
-            PlayerArchiveDataMngr.Instance.TopLevel = level;
-            BattleScreen.currentSelectedLevel = level;
-            AY_ViewManager.main.GotoScreenForwardNone("BattleScreen");
-            PlayerLoop.Seconds(8f);
-            for (int i = 0; i < 6; i++)
+            BattleScreen battle = StartLevel(home, 1);
+            HandTutorial hand = Tutorial<HandTutorial>(battle);
+            for (int i = 0; i < 300 && !hand.simulating; i++)
             {
-                BattleScreen b = BattleScreen.instance;
-                BaseTutorialDialog h = b == null ? null : b.GetComponentsInChildren<BaseTutorialDialog>(true).FirstOrDefault();
-                Console.WriteLine("L" + level + " t=" + Time.time + " hand=" + (h != null) + (h == null ? "" : h.name + " idx=" + h.currentProcessIndex + " tag=" + h.currentStateTag + " active=" + h.gameObject.activeSelf + " states=" + string.Join(",", h.processStates)));
-                if (h != null && h.gameObject.activeSelf)
-                {
-                    Console.WriteLine("L" + level + " continue");
-                    h.SendMessage("OnBtnContinueClick", SendMessageOptions.DontRequireReceiver);
-                }
-                PlayerLoop.Seconds(3f);
+                PlayerLoop.Frames(1);
             }
+            Assert.True(battle.tutorialHand.gameObject.activeSelf);
+
+            // Step 0's sequence fades the mask (0.3 s), waits 0.2 s and fades the prompt in
+            // (0.3 s) as it grows to full size: 24 frames at 30 per second.
+            PlayerLoop.Frames(21);
+            Assert.InRange(hand.prompt1.alpha, 0.01f, 0.99f);
+            PlayerLoop.Frames(4);
+            Assert.Equal(1f, hand.prompt1.alpha);
+            Assert.Equal(Vector3.one, hand.prompt1.transform.localScale);
+
+            // The player's own swipe stops the demonstration and ends step 0; its closing fade
+            // (0.3 s) then hides the tutorial. Step 1 waits for the move to count.
+            Swipe(battle, "HEART");
+            Assert.False(battle.tutorialHand.gameObject.activeSelf);
+            PlayerLoop.Seconds(0.2f);
+            Assert.True(hand.gameObject.activeSelf);
+            PlayerLoop.Seconds(3f);
+            Assert.Equal(1, hand.currentProcessIndex);
+            Assert.True(hand.prompt2.gameObject.activeSelf);
+
+            hand.OnBtnContinueClick();
+            PlayerLoop.Seconds(1f);
+            Assert.False(hand.gameObject.activeSelf);
+            Assert.Equal(new[] { true, true, false }, hand.processStates);
+        }
+
+        [Fact]
+        public void TheWandTutorialGoesOnWithTheWandButtonAndEndsWithTheLetterPicked()
+        {
+            HomeScreen home = Start();
+            Tutorial<WelcomeTutorial>(home).OnBtnContinueClick();
+            PlayerLoop.Seconds(1f);
+            BattleScreen battle = StartLevel(home, 10);
+            PlayerLoop.Seconds(6f);
+            MagicTutorial magic = Tutorial<MagicTutorial>(battle);
+            Assert.True(magic.gameObject.activeSelf);
+
+            battle.SendMessage("OnBtnGoldenLetterClick");
+            PlayerLoop.Seconds(1f);
+            Assert.Equal(1, magic.currentProcessIndex);
+            ToBeWipedBtnBehaviour letter = battle.letterBtnBehaviours[0];
+            ExecuteEvents.Execute(letter.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerDownHandler);
+            PlayerLoop.Seconds(3f);
+
+            Assert.True(magic == null);
         }
     }
 }
