@@ -25,8 +25,6 @@ namespace RalbeVex.Host
 
         public static void Main()
         {
-            // The random generator starts from a fixed seed, so the same commands play the same game.
-            UnityEngine.Random.InitState(1);
             Scene.Build();
             PlayerLoop.Seconds(3f);
             string line;

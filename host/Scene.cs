@@ -19,6 +19,8 @@ namespace RalbeVex.Host
         /// </summary>
         public static GameApp Build()
         {
+            // The random generator starts from a fixed seed, so the same commands play the same game.
+            UnityEngine.Random.InitState(1);
             PrepareBoard();
             Canvas canvas = ViewRoot("HomeScreen").MainCanvas;
 

@@ -124,7 +124,7 @@ namespace RalbeVex.Tests
         [Fact]
         public void EachBoosterDoesItsWorkAndIsSpent()
         {
-            HomeScreen home = StartAt(14);
+            HomeScreen home = StartAt(26);
             foreach (string booster in new[] { "booster_bomb", "booster_shuffle", "booster_wand", "booster_power" })
             {
                 GoodsManager.IncreaseGoods(booster, 1, AY_ItemMgr.GET_ITEM_SOURCE_SEND);
@@ -166,7 +166,7 @@ namespace RalbeVex.Tests
         [Fact]
         public void WithNoneLeftBuyPropDialogSellsABundleForAllTheCoinsAndShortCoinsOpenTheShop()
         {
-            HomeScreen home = StartAt(14);
+            HomeScreen home = StartAt(16);
             GoodsManager.IncreaseCoin(300, AY_ItemMgr.GET_ITEM_SOURCE_SEND);
             BattleScreen battle = Play(home);
             string board = Board(battle);
@@ -191,7 +191,7 @@ namespace RalbeVex.Tests
         [Fact]
         public void BelowItsUnlockLevelABoosterOnlyShowsTheUnlockNotice()
         {
-            HomeScreen home = StartAt(6);
+            HomeScreen home = StartAt(3);
             GoodsManager.IncreaseGoods("booster_shuffle", 1, AY_ItemMgr.GET_ITEM_SOURCE_SEND);
             BattleScreen battle = Play(home);
             string board = Board(battle);
@@ -266,9 +266,9 @@ namespace RalbeVex.Tests
         [Fact]
         public void QuittingGoesHomeWithTheLifeSpentAndEasesAHardLevelGivenUpOnItsTaggedTry()
         {
-            HomeScreen home = StartAt(15);
-            // Level 15 is hard (tagged at 5 tries); this is the fifth try.
-            PlayerArchiveDataMngr.Instance.SetLevelData("15", ArvhiveLevelProps.eTryTimes.ToString(), "4", true);
+            HomeScreen home = StartAt(20);
+            // Level 20 is hard (tagged at 5 tries); this is the fifth try.
+            PlayerArchiveDataMngr.Instance.SetLevelData("20", ArvhiveLevelProps.eTryTimes.ToString(), "4", true);
             PlayerArchiveDataMngr.Instance.SetCommonData(ArvhiveCommonProps.eGlobalDifftOffset.ToString(), "2");
             int hearts = HPMgr.GetItemHeartCount();
             BattleScreen battle = Play(home);
@@ -287,7 +287,7 @@ namespace RalbeVex.Tests
             home = Assert.IsType<HomeScreen>(AY_ViewManager.main.GetCurrScreen());
             Assert.Equal((hearts - 1).ToString(), home.HpCount.text);
             Assert.Equal(1, PlayerArchiveDataMngr.Instance.GetCommonDataAsInt(ArvhiveCommonProps.eGlobalDifftOffset));
-            Assert.Equal(15, PlayerArchiveDataMngr.Instance.TopLevel);
+            Assert.Equal(20, PlayerArchiveDataMngr.Instance.TopLevel);
         }
     }
 }

@@ -129,7 +129,7 @@ namespace RalbeVex.Tests
         [Fact]
         public void TheDailyRewardOpensWithItsWeekAndGrantsTheDayOnce()
         {
-            StartAt(3, () => AY_Data.SetString("apprecorder", "LastSignDate", "", true));
+            StartAt(5, () => AY_Data.SetString("apprecorder", "LastSignDate", "", true));
             DailyRewardDialog daily = Assert.IsType<DailyRewardDialog>(Dialog("DailyRewardDialog"));
             DailyItem[] days = daily.GetComponentsInChildren<DailyItem>();
             Assert.Equal(7, days.Length);
@@ -213,7 +213,7 @@ namespace RalbeVex.Tests
         [Fact]
         public void AtItsUnlockLevelABoosterIsGivenThreeTimesOnce()
         {
-            StartAt(5);
+            StartAt(3);
             PropertyRewardDialog reward = Assert.IsType<PropertyRewardDialog>(Dialog("PropertyRewardDialog"));
             Assert.Equal("Bomb unlocked!", reward.titleText.text);
             Assert.Equal(3, AY_ItemMgr.GetItemCount(GameConst.ITEM_PROP_BOMB));

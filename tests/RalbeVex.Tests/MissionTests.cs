@@ -18,14 +18,14 @@ namespace RalbeVex.Tests
         [Fact]
         public void ALevelsMissionsAreTheOnesListedAndOpenByOrder()
         {
-            List<Mission> missions = MissionManager.Instance.GetLevelMissionInfo(15);
+            List<Mission> missions = MissionManager.Instance.GetLevelMissionInfo(17);
 
-            Assert.Equal(new[] { "L15_1", "L15_2" }, missions.Select(m => m.ID).OrderBy(id => id));
-            Mission first = missions.Single(m => m.ID == "L15_1");
+            Assert.Equal(new[] { "L17_1", "L17_2" }, missions.Select(m => m.ID).OrderBy(id => id));
+            Mission first = missions.Single(m => m.ID == "L17_1");
             Assert.Equal(3, first.aimCollections.Count);
-            Assert.All(first.aimCollections.Values, count => Assert.Equal(12, count));
-            Assert.Equal(new[] { "L15_1" }, MissionManager.GetLevelRankZeroShouldActiveMissions(missions).Select(m => m.ID));
-            Assert.Equal(1, MissionManager.GetMissionDepth(MissionManager.Instance.levelMissions[15]));
+            Assert.All(first.aimCollections.Values, count => Assert.Equal(13, count));
+            Assert.Equal(new[] { "L17_1" }, MissionManager.GetLevelRankZeroShouldActiveMissions(missions).Select(m => m.ID));
+            Assert.Equal(1, MissionManager.GetMissionDepth(MissionManager.Instance.levelMissions[17]));
         }
 
         [Fact]

@@ -199,7 +199,10 @@ namespace RalbeVex.Tests
         [Fact]
         public void LeftIdleTheLevelHintsAWordOnTheBoard()
         {
-            BattleScreen battle = Play(StartAt(3));
+            // Past the bomb level, with no tutorial: Home's Play opens the level dialog first.
+            Press(StartAt(5), "Play");
+            Press(AY_ViewManager.main.GetDialog("LevelPlayDialog"), "Play", 6f);
+            BattleScreen battle = Assert.IsType<BattleScreen>(AY_ViewManager.main.GetCurrScreen());
             Assert.Equal("", battle.pressedStrText.text);
 
             PlayerLoop.Seconds(12f);

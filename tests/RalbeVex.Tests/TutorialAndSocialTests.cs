@@ -330,7 +330,7 @@ namespace RalbeVex.Tests
             HomeScreen home = Start();
             Tutorial<WelcomeTutorial>(home).OnBtnContinueClick();
             PlayerLoop.Seconds(1f);
-            BattleScreen battle = StartLevel(home, 10);
+            BattleScreen battle = StartLevel(home, 15);
             PlayerLoop.Seconds(6f);
             MagicTutorial magic = Tutorial<MagicTutorial>(battle);
             Assert.True(magic.gameObject.activeSelf);
