@@ -1,6 +1,4 @@
 using System;
-using System.IO;
-using RalbeVex.Host;
 using RalbeVex.Public;
 using SelbeRix.Ads;
 using SYVORIX;
@@ -12,34 +10,22 @@ namespace RalbeVex.Tests
 {
     // J4 slot machine, J7 reward video hint, J8 watch for moves, the bomb for a video, J25
     // interstitials: from the home screen the host builds, with the ad network stand-in.
-    public class AdsJobsTests : IDisposable
+    public class AdsJobsTests : GameTest
     {
-        private readonly string dataDir = Path.Combine(Path.GetTempPath(), "ralbevex-ads-" + Guid.NewGuid().ToString("N"));
-
         public AdsJobsTests()
+            : base("ads")
         {
-            Environment.SetEnvironmentVariable("RALBEVEX_DATA", dataDir);
-            StartTests.Restart();
         }
 
-        public void Dispose()
-        {
-            Environment.SetEnvironmentVariable("RALBEVEX_DATA", null);
-            if (Directory.Exists(dataDir))
-            {
-                Directory.Delete(dataDir, true);
-            }
-        }
-
-        // The home screen of a player at topLevel with coins, who has had today's daily reward.
+        // The home screen of a player at topLevel with coins, who has had today's daily reward (set
+        // in the running game, with no second start).
         private static HomeScreen StartAt(int topLevel, int coins)
         {
-            Scene.Build();
-            PlayerLoop.Seconds(3.5f);
+            HomeScreen home = Start();
             AY_Data.SetString("apprecorder", "LastSignDate", DateTime.Now.ToString());
             PlayerArchiveDataMngr.Instance.TopLevel = topLevel;
             GoodsManager.IncreaseCoin(coins, AY_ItemMgr.GET_ITEM_SOURCE_SEND);
-            return Assert.IsType<HomeScreen>(AY_ViewManager.main.GetCurrScreen());
+            return home;
         }
 
         private static AY_DialogView Dialog(string name)

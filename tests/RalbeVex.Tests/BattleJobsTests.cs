@@ -1,8 +1,5 @@
-using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using RalbeVex.Host;
 using RalbeVex.Public;
 using SYVORIX.UIFrame;
 using UnityEngine;
@@ -13,43 +10,11 @@ namespace RalbeVex.Tests
 {
     // J6 boosters, J8 out of moves, J10 quitting a level: in a level started from the home screen
     // the host builds, by a player who has reached a given level.
-    public class BattleJobsTests : IDisposable
+    public class BattleJobsTests : GameTest
     {
-        private readonly string dataDir = Path.Combine(Path.GetTempPath(), "ralbevex-battle-" + Guid.NewGuid().ToString("N"));
-
         public BattleJobsTests()
+            : base("battle")
         {
-            Environment.SetEnvironmentVariable("RALBEVEX_DATA", dataDir);
-            StartTests.Restart();
-        }
-
-        public void Dispose()
-        {
-            Environment.SetEnvironmentVariable("RALBEVEX_DATA", null);
-            if (Directory.Exists(dataDir))
-            {
-                Directory.Delete(dataDir, true);
-            }
-        }
-
-        private static HomeScreen Start()
-        {
-            Scene.Build();
-            PlayerLoop.Seconds(3.5f);
-            return Assert.IsType<HomeScreen>(AY_ViewManager.main.GetCurrScreen());
-        }
-
-        // A second start of a player who saved at topLevel, past the welcome tutorial and with
-        // today's daily reward claimed.
-        private static HomeScreen StartAt(int topLevel)
-        {
-            Start();
-            PlayerArchiveDataMngr.Instance.TopLevel = topLevel;
-            AY_Data.SetBool("eventrecorder", TutorialType.WelcomeTutorial.ToString(), true, true);
-            AY_Data.SetString("apprecorder", "LastSignDate", DateTime.Now.ToString(), true);
-            PlayerLoop.ApplicationPause(true);
-            StartTests.Restart();
-            return Start();
         }
 
         private static AY_DialogView Press(AY_View view, string button, string opens = null)

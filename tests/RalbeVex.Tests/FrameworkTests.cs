@@ -23,17 +23,16 @@ namespace RalbeVex.Tests
 {
     // The framework's jobs as AY_RalbeVex.Init starts them, with the billing stand-in and a
     // store key that each test makes and sets itself.
-    public class FrameworkTests : IDisposable
+    public class FrameworkTests : GameTest
     {
-        private readonly string dataDir = Path.Combine(Path.GetTempPath(), "ralbevex-fw-" + Guid.NewGuid().ToString("N"));
         private readonly RSA storeKey = RSA.Create(2048);
         private readonly List<int> results = new List<int>();
         private int purchaseTime = 1000;
 
         public FrameworkTests()
+            : base("fw", restart: false)
         {
             PlayerLoop.Reset();
-            Environment.SetEnvironmentVariable("RALBEVEX_DATA", dataDir);
             foreach (string e in new[] { "billingSupportedEvent", "queryInventorySucceededEvent", "purchaseSucceededEvent", "purchaseFailedEvent", "consumePurchaseSucceededEvent", "consumePurchaseFailedEvent", "restoreSucceededEvent", "billingNotSupportedEvent", "queryInventoryFailedEvent", "transactionRestoredEvent", "restoreFailedEvent", "openIABDestroyedEvent" })
             {
                 typeof(OpenIABEventManager).GetField(e, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
@@ -46,14 +45,10 @@ namespace RalbeVex.Tests
             AY_Data.SetString("appcfg", "google_key", Convert.ToBase64String(storeKey.ExportSubjectPublicKeyInfo()));
         }
 
-        public void Dispose()
+        public override void Dispose()
         {
             storeKey.Dispose();
-            Environment.SetEnvironmentVariable("RALBEVEX_DATA", null);
-            if (Directory.Exists(dataDir))
-            {
-                Directory.Delete(dataDir, true);
-            }
+            base.Dispose();
         }
 
         // A new start of the app for these stores: their statics are read again from the files.

@@ -1,7 +1,4 @@
-using System;
-using System.IO;
 using System.Linq;
-using RalbeVex.Host;
 using RalbeVex.Public;
 using SelbeRix.Mail;
 using SYVORIX.UIFrame;
@@ -12,41 +9,11 @@ namespace RalbeVex.Tests
 {
     // J17 castle map and collection, J18 mail, J31 the end of the game: from the home screen the
     // host builds, for a player who has reached a given level.
-    public class HomeJobsTests : IDisposable
+    public class HomeJobsTests : GameTest
     {
-        private readonly string dataDir = Path.Combine(Path.GetTempPath(), "ralbevex-home-" + Guid.NewGuid().ToString("N"));
-
         public HomeJobsTests()
+            : base("home")
         {
-            Environment.SetEnvironmentVariable("RALBEVEX_DATA", dataDir);
-            StartTests.Restart();
-        }
-
-        public void Dispose()
-        {
-            Environment.SetEnvironmentVariable("RALBEVEX_DATA", null);
-            if (Directory.Exists(dataDir))
-            {
-                Directory.Delete(dataDir, true);
-            }
-        }
-
-        private static HomeScreen Start()
-        {
-            Scene.Build();
-            PlayerLoop.Seconds(3.5f);
-            return Assert.IsType<HomeScreen>(AY_ViewManager.main.GetCurrScreen());
-        }
-
-        // A second start of a player who saved at topLevel, past the welcome tutorial.
-        private static HomeScreen StartAt(int topLevel)
-        {
-            Start();
-            PlayerArchiveDataMngr.Instance.TopLevel = topLevel;
-            AY_Data.SetBool("eventrecorder", TutorialType.WelcomeTutorial.ToString(), true, true);
-            PlayerLoop.ApplicationPause(true);
-            StartTests.Restart();
-            return Start();
         }
 
         // What a win of the level leaves in the archive, and the way back home with its stars.
@@ -68,7 +35,7 @@ namespace RalbeVex.Tests
         [Fact]
         public void TheCastleMapShowsEveryChapterScrolledToTheCurrentOneWithItsLocks()
         {
-            HomeScreen home = StartAt(12);
+            HomeScreen home = StartAt(12, dailyRewardClaimed: false);
             CastlesMapDialog map = Assert.IsType<CastlesMapDialog>(Press(home, "Episode", "CastlesMapDialog"));
 
             CastleItemView[] items = map.GetComponentsInChildren<CastleItemView>().Where(v => v.data != null).ToArray();
@@ -89,7 +56,7 @@ namespace RalbeVex.Tests
         [Fact]
         public void TheCastleMapStaysShutUpToLevelFive()
         {
-            HomeScreen home = StartAt(5);
+            HomeScreen home = StartAt(5, dailyRewardClaimed: false);
             Press(home, "Episode");
             Assert.Null(AY_ViewManager.main.GetDialog("CastlesMapDialog"));
             Assert.Equal(AY_Localization.GetViewText("HomeScreen", "castlePrompt"), home.prompt.text);
@@ -98,7 +65,7 @@ namespace RalbeVex.Tests
         [Fact]
         public void FinishingAChaptersLastLevelBuildsTheCastleAndShowsItsCollectionOnce()
         {
-            HomeScreen home = StartAt(20);
+            HomeScreen home = StartAt(20, dailyRewardClaimed: false);
             Assert.Equal("1", AY_Data.GetString("archives", "task_castle_02_04", "0"));
             Assert.Equal("0", AY_Data.GetString("archives", "task_castle_02_05", "0"));
 
@@ -135,9 +102,7 @@ namespace RalbeVex.Tests
             PlayerLoop.Seconds(2f);
             Assert.False(home.MailBtn.activeSelf);
 
-            PlayerLoop.ApplicationPause(true);
-            StartTests.Restart();
-            home = Start();
+            home = StartAgain();
             Assert.False(home.MailBtn.activeSelf);
             Assert.Equal(2, AY_ItemMgr.GetItemCount("booster_bomb"));
         }
@@ -145,7 +110,7 @@ namespace RalbeVex.Tests
         [Fact]
         public void AfterTheLastLevelHomeShowsTheFinishedGameAndPlayOnlyTellsSo()
         {
-            HomeScreen home = StartAt(30);
+            HomeScreen home = StartAt(30, dailyRewardClaimed: false);
             Assert.False(home.finishGameFirworks.activeSelf);
 
             WinAndGoHome(30);

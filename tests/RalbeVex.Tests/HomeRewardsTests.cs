@@ -1,7 +1,5 @@
 using System;
-using System.IO;
 using System.Threading;
-using RalbeVex.Host;
 using RalbeVex.Public;
 using SYVORIX.UIFrame;
 using UnityEngine;
@@ -11,47 +9,11 @@ namespace RalbeVex.Tests
 {
     // J12 lives, J15 daily reward, J16 level and star chests, J19 booster-unlock reward: from the
     // home screen the host builds, for a player who saved the given state.
-    public class HomeRewardsTests : IDisposable
+    public class HomeRewardsTests : GameTest
     {
-        private readonly string dataDir = Path.Combine(Path.GetTempPath(), "ralbevex-rewards-" + Guid.NewGuid().ToString("N"));
-
         public HomeRewardsTests()
+            : base("rewards")
         {
-            Environment.SetEnvironmentVariable("RALBEVEX_DATA", dataDir);
-            StartTests.Restart();
-        }
-
-        public void Dispose()
-        {
-            Environment.SetEnvironmentVariable("RALBEVEX_DATA", null);
-            if (Directory.Exists(dataDir))
-            {
-                Directory.Delete(dataDir, true);
-            }
-        }
-
-        private static HomeScreen Start()
-        {
-            Scene.Build();
-            PlayerLoop.Seconds(3.5f);
-            return Assert.IsType<HomeScreen>(AY_ViewManager.main.GetCurrScreen());
-        }
-
-        // A second start of a player who saved at topLevel past the welcome tutorial, with what
-        // save adds; today's daily reward is taken unless save says otherwise.
-        private static HomeScreen StartAt(int topLevel, Action save = null)
-        {
-            Start();
-            PlayerArchiveDataMngr.Instance.TopLevel = topLevel;
-            AY_Data.SetBool("eventrecorder", TutorialType.WelcomeTutorial.ToString(), true, true);
-            AY_Data.SetString("apprecorder", "LastSignDate", DateTime.Now.ToString(), true);
-            if (save != null)
-            {
-                save();
-            }
-            PlayerLoop.ApplicationPause(true);
-            StartTests.Restart();
-            return Start();
         }
 
         private static AY_DialogView Press(AY_View view, string button, string opens = null)
@@ -147,9 +109,7 @@ namespace RalbeVex.Tests
             Assert.Equal(50, GoodsManager.coinCount);
             Assert.Equal(1, AY_Data.GetInt("apprecorder", "SIGN_DAYS", 0));
 
-            PlayerLoop.ApplicationPause(true);
-            StartTests.Restart();
-            Start();
+            StartAgain();
             Assert.Equal(0, AY_ViewManager.main.GetDialogCount());
         }
 
@@ -220,9 +180,7 @@ namespace RalbeVex.Tests
             Press(reward, "Claim");
             Assert.Null(Dialog("PropertyRewardDialog"));
 
-            PlayerLoop.ApplicationPause(true);
-            StartTests.Restart();
-            Start();
+            StartAgain();
 
             Assert.Null(Dialog("PropertyRewardDialog"));
             Assert.Equal(3, AY_ItemMgr.GetItemCount(GameConst.ITEM_PROP_BOMB));

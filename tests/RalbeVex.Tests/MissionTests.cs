@@ -1,17 +1,16 @@
 using System.Collections.Generic;
 using System.Linq;
 using RalbeVex.Public;
-using UnityEngine;
 using Xunit;
 
 namespace RalbeVex.Tests
 {
     // The missions of each level (MissionManager over Data/mission) that a battle plays for.
-    public class MissionTests
+    public class MissionTests : GameTest
     {
         public MissionTests()
+            : base("mission")
         {
-            PlayerLoop.Reset();
             AY_Data.AddResourceCategory("gameparams", "Data/gameparams");
         }
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using RalbeVex.Host;
 using RalbeVex.Public;
@@ -13,40 +12,25 @@ namespace RalbeVex.Tests
 {
     // J2/J3 start a level, J5 play it, J9 win it: from the home screen the host builds, with the
     // finger put on the board's letters as the host does.
-    public class PlayTests : IDisposable
+    public class PlayTests : GameTest
     {
-        private readonly string dataDir = Path.Combine(Path.GetTempPath(), "ralbevex-play-" + Guid.NewGuid().ToString("N"));
-
         public PlayTests()
+            : base("play")
         {
-            Environment.SetEnvironmentVariable("RALBEVEX_DATA", dataDir);
-            StartTests.Restart();
         }
 
-        public void Dispose()
-        {
-            Environment.SetEnvironmentVariable("RALBEVEX_DATA", null);
-            if (Directory.Exists(dataDir))
-            {
-                Directory.Delete(dataDir, true);
-            }
-        }
-
-        // The home screen at topLevel, saved and started again, with the day's reward taken.
+        // The home screen at topLevel, saved and started again, with the day's reward taken (the
+        // welcome tutorial is not marked done, unlike GameTest's StartAt).
         private static HomeScreen StartAt(int topLevel)
         {
-            Scene.Build();
-            PlayerLoop.Seconds(3.5f);
+            HomeScreen home = Start();
             if (topLevel > 1)
             {
                 PlayerArchiveDataMngr.Instance.TopLevel = topLevel;
                 AY_Data.SetString("apprecorder", "LastSignDate", DateTime.Now.ToString(), true);
-                PlayerLoop.ApplicationPause(true);
-                StartTests.Restart();
-                Scene.Build();
-                PlayerLoop.Seconds(3.5f);
+                home = StartAgain();
             }
-            return Assert.IsType<HomeScreen>(AY_ViewManager.main.GetCurrScreen());
+            return home;
         }
 
         private static void Press(AY_View view, string button, float seconds = 2f)
@@ -233,7 +217,7 @@ namespace RalbeVex.Tests
             Assert.Equal("2", home.levelText.text);
             Assert.Equal(5, HPMgr.GetItemHeartCount());
             PlayerLoop.ApplicationPause(true);
-            StartTests.Restart();
+            Restart();
             Scene.Build();
             PlayerLoop.Seconds(3.5f);
             Assert.Equal(2, PlayerArchiveDataMngr.Instance.TopLevel);

@@ -16,45 +16,21 @@ namespace RalbeVex.Tests
 {
     // J11/J21 settings and the in-level menu, J20 rating and the questionnaire, J24 notifications
     // and J27 quitting: from the home screen the host builds, for a player at a given level.
-    public class SettingsJobsTests : IDisposable
+    public class SettingsJobsTests : GameTest
     {
-        private readonly string dataDir = Path.Combine(Path.GetTempPath(), "ralbevex-settings-" + Guid.NewGuid().ToString("N"));
         private readonly StringWriter log = new StringWriter();
         private readonly TextWriter console = Console.Out;
 
         public SettingsJobsTests()
+            : base("settings")
         {
-            Environment.SetEnvironmentVariable("RALBEVEX_DATA", dataDir);
-            StartTests.Restart();
             Console.SetOut(log);
         }
 
-        public void Dispose()
+        public override void Dispose()
         {
             Console.SetOut(console);
-            Environment.SetEnvironmentVariable("RALBEVEX_DATA", null);
-            if (Directory.Exists(dataDir))
-            {
-                Directory.Delete(dataDir, true);
-            }
-        }
-
-        private static HomeScreen Start()
-        {
-            Scene.Build();
-            PlayerLoop.Seconds(3.5f);
-            return Assert.IsType<HomeScreen>(AY_ViewManager.main.GetCurrScreen());
-        }
-
-        // A second start of a player who saved at topLevel, past the welcome tutorial.
-        private static HomeScreen StartAt(int topLevel)
-        {
-            Start();
-            PlayerArchiveDataMngr.Instance.TopLevel = topLevel;
-            AY_Data.SetBool("eventrecorder", TutorialType.WelcomeTutorial.ToString(), true, true);
-            PlayerLoop.ApplicationPause(true);
-            StartTests.Restart();
-            return Start();
+            base.Dispose();
         }
 
         private static AY_DialogView Press(AY_View view, string button, string opens = null)
@@ -110,7 +86,7 @@ namespace RalbeVex.Tests
         [Fact]
         public void SettingsSwitchOffMusicAndSoundForThisRunAndTheNextAndContactOpensSupport()
         {
-            HomeScreen home = StartAt(3);
+            HomeScreen home = StartAt(3, dailyRewardClaimed: false);
             SettingDialog setting = Assert.IsType<SettingDialog>(Press(home, "Setting", "SettingDialog"));
             Click(setting.BGMToggle);
             Click(setting.SoundToggle);
@@ -121,9 +97,7 @@ namespace RalbeVex.Tests
             Assert.True(AudioHelper.soundMute);
             Assert.Contains("[webview] ShowSupport", log.ToString());
 
-            PlayerLoop.ApplicationPause(true);
-            StartTests.Restart();
-            setting = Assert.IsType<SettingDialog>(Press(Start(), "Setting", "SettingDialog"));
+            setting = Assert.IsType<SettingDialog>(Press(StartAgain(), "Setting", "SettingDialog"));
             Assert.False(setting.BGMToggle.isOn);
             Assert.False(setting.SoundToggle.isOn);
             Assert.True(GameObject.Find("AudioHelper").GetComponents<AudioSource>()[0].mute);
@@ -132,7 +106,7 @@ namespace RalbeVex.Tests
         [Fact]
         public void TheInLevelMenuShowsTheSwitchesAndItsMusicSwitchTurnsTheMusicBackOn()
         {
-            HomeScreen home = StartAt(2);
+            HomeScreen home = StartAt(2, dailyRewardClaimed: false);
             AudioHelper.musicMute = true;
             Press(home, "Play");
             PlayerLoop.Seconds(3f);
@@ -153,7 +127,7 @@ namespace RalbeVex.Tests
         [Fact]
         public void TheDebugMenuButtonShowsOnlyAfterThirtyTapsWithinFifteenSeconds()
         {
-            HomeScreen home = StartAt(3);
+            HomeScreen home = StartAt(3, dailyRewardClaimed: false);
             SettingDialog setting = Assert.IsType<SettingDialog>(Press(home, "Setting", "SettingDialog"));
             for (int i = 0; i < 29; i++)
             {
@@ -175,7 +149,7 @@ namespace RalbeVex.Tests
         [Fact]
         public void AtLevelTenTheQuestionnaireRunsPageByPageAndPaysOnceThenRatingOpensTheStars()
         {
-            StartAt(10);
+            StartAt(10, dailyRewardClaimed: false);
             int coins = GoodsManager.GetItemCount("item_coin", 0);
             QuestionnaireDialog qu = AnswerQuestionnaire();
 
@@ -195,7 +169,7 @@ namespace RalbeVex.Tests
         [Fact]
         public void ThreeStarsOrFewerLeadToSupportMailAndFourOrMoreToTheStore()
         {
-            HomeScreen home = StartAt(3);
+            HomeScreen home = StartAt(3, dailyRewardClaimed: false);
             AY_Data.SetBool("apprecorder", "QuCmpl", true, true);
             SettingDialog setting = Assert.IsType<SettingDialog>(Press(home, "Setting", "SettingDialog"));
 
@@ -217,7 +191,7 @@ namespace RalbeVex.Tests
         [Fact]
         public void TheRatePromptComesAtLevelsTenAndTwentyTwoOnceEachAndNeverAfterRating()
         {
-            StartAt(3);
+            StartAt(3, dailyRewardClaimed: false);
             PlayerArchiveDataMngr archive = PlayerArchiveDataMngr.Instance;
             archive.TopLevel = 11;
             Assert.False(RateHelper.RequireShowRate());
@@ -239,7 +213,7 @@ namespace RalbeVex.Tests
         [Fact]
         public void AtLevelTwelveRemindersAreScheduledOnPauseAndRemovedOnResumeAndAnOpeningIsLogged()
         {
-            StartAt(12);
+            StartAt(12, dailyRewardClaimed: false);
             Assert.True(AY_Data.GetBool("eventrecorder", "NotificationRequestPop"));
             HPMgr.ConsumeHP(1);
 
@@ -262,7 +236,7 @@ namespace RalbeVex.Tests
         [Fact]
         public void FullLivesGiveNoLifeReminderAndAFinishedGameGetsNoReminders()
         {
-            StartAt(12);
+            StartAt(12, dailyRewardClaimed: false);
             PlayerLoop.ApplicationPause(true);
             Assert.Equal(new[] { 100, 101, 102, 103, 104 }, Reminders().Keys.OrderBy(k => k));
             PlayerLoop.ApplicationPause(false);
@@ -281,7 +255,7 @@ namespace RalbeVex.Tests
             Application.quitting += onQuit;
             try
             {
-                StartAt(2);
+                StartAt(2, dailyRewardClaimed: false);
                 Input.PressKey(KeyCode.Escape);
                 PlayerLoop.Seconds(1.5f);
                 QuitGameDialog dialog = Assert.IsType<QuitGameDialog>(Top());

@@ -1,12 +1,10 @@
 using System;
 using System.Collections;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Security.Cryptography;
 using System.Text;
 using OnePF;
-using RalbeVex.Host;
 using RalbeVex.Public;
 using SYVORIX.UIFrame;
 using UnityEngine;
@@ -17,16 +15,14 @@ namespace RalbeVex.Tests
 {
     // J13 shop, J30 purchases left undelivered, J14 starter pack: from the home screen the host
     // builds, with the billing stand-in and a store key each test makes and sets itself.
-    public class ShopTests : IDisposable
+    public class ShopTests : GameTest
     {
-        private readonly string dataDir = Path.Combine(Path.GetTempPath(), "ralbevex-shop-" + Guid.NewGuid().ToString("N"));
         private readonly RSA storeKey = RSA.Create(2048);
         private long purchaseTime = 1000;
 
         public ShopTests()
+            : base("shop")
         {
-            Environment.SetEnvironmentVariable("RALBEVEX_DATA", dataDir);
-            StartTests.Restart();
             // The billing stand-in's own statics: no answers waiting, no purchases owned, no listeners.
             foreach (Type t in typeof(OpenIAB).Assembly.GetTypes())
             {
@@ -45,21 +41,10 @@ namespace RalbeVex.Tests
             AY_Data.SetString("appcfg", "google_key", Convert.ToBase64String(storeKey.ExportSubjectPublicKeyInfo()), true);
         }
 
-        public void Dispose()
+        public override void Dispose()
         {
             storeKey.Dispose();
-            Environment.SetEnvironmentVariable("RALBEVEX_DATA", null);
-            if (Directory.Exists(dataDir))
-            {
-                Directory.Delete(dataDir, true);
-            }
-        }
-
-        private static HomeScreen Start()
-        {
-            Scene.Build();
-            PlayerLoop.Seconds(3.5f);
-            return Assert.IsType<HomeScreen>(AY_ViewManager.main.GetCurrScreen());
+            base.Dispose();
         }
 
         private static AY_DialogView Dialog(string name)

@@ -1,8 +1,3 @@
-using System;
-using System.Collections.Generic;
-using System.IO;
-using System.Reflection;
-using System.Reflection.Emit;
 using RalbeVex.Host;
 using RalbeVex.Public;
 using SelbeRix.Ads;
@@ -14,60 +9,15 @@ using Xunit;
 namespace RalbeVex.Tests
 {
     // J1: the scene the host builds starts GameApp's chain and opens the home screen.
-    public class StartTests : IDisposable
+    public class StartTests : GameTest
     {
-        private readonly string dataDir = Path.Combine(Path.GetTempPath(), "ralbevex-start-" + Guid.NewGuid().ToString("N"));
-
         public StartTests()
+            : base("start")
         {
-            Environment.SetEnvironmentVariable("RALBEVEX_DATA", dataDir);
-            Restart();
         }
 
-        public void Dispose()
-        {
-            Environment.SetEnvironmentVariable("RALBEVEX_DATA", null);
-            if (Directory.Exists(dataDir))
-            {
-                Directory.Delete(dataDir, true);
-            }
-        }
-
-        // A new run of the program: no objects, and every static of the game as the runtime first
-        // made it.
-        internal static void Restart()
-        {
-            PlayerLoop.Reset();
-            List<Type> types = new List<Type>();
-            foreach (Type t in typeof(GameApp).Assembly.GetTypes())
-            {
-                if (t.ContainsGenericParameters)
-                {
-                    continue;
-                }
-                foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                {
-                    if (!f.IsLiteral && !f.IsInitOnly)
-                    {
-                        f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
-                    }
-                }
-                if (t.TypeInitializer != null)
-                {
-                    types.Add(t);
-                }
-            }
-            foreach (Type t in types)
-            {
-                DynamicMethod rerun = new DynamicMethod("Restart" + t.Name, null, Type.EmptyTypes, t.Module, true);
-                ILGenerator il = rerun.GetILGenerator();
-                il.Emit(OpCodes.Call, t.TypeInitializer);
-                il.Emit(OpCodes.Ret);
-                rerun.Invoke(null, null);
-            }
-        }
-
-        private static HomeScreen Start()
+        // The home screen within a second of the start.
+        private static new HomeScreen Start()
         {
             Scene.Build();
             PlayerLoop.Seconds(1f);

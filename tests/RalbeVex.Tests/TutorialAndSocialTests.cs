@@ -1,9 +1,6 @@
-using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using Facebook.Unity;
-using RalbeVex.Host;
 using RalbeVex.Public;
 using SimpleJSON;
 using SYVORIX.UIFrame;
@@ -15,42 +12,21 @@ using Xunit;
 namespace RalbeVex.Tests
 {
     // J22 Facebook connect and sync, J23 cheats, J26 tutorials.
-    public class TutorialAndSocialTests : IDisposable
+    public class TutorialAndSocialTests : GameTest
     {
         private const string FbUser = "100000000000001";
-        private readonly string dataDir = Path.Combine(Path.GetTempPath(), "ralbevex-tutsocial-" + Guid.NewGuid().ToString("N"));
 
         public TutorialAndSocialTests()
+            : base("tutsocial")
         {
-            Environment.SetEnvironmentVariable("RALBEVEX_DATA", dataDir);
-            StartTests.Restart();
             FB.LogOut();
         }
 
-        public void Dispose()
+        public override void Dispose()
         {
             Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
             FB.LogOut();
-            Environment.SetEnvironmentVariable("RALBEVEX_DATA", null);
-            if (Directory.Exists(dataDir))
-            {
-                Directory.Delete(dataDir, true);
-            }
-        }
-
-        private static HomeScreen Start()
-        {
-            Scene.Build();
-            PlayerLoop.Seconds(3.5f);
-            return Assert.IsType<HomeScreen>(AY_ViewManager.main.GetCurrScreen());
-        }
-
-        // The app is closed (it saves) and started again on the same data.
-        private static HomeScreen StartAgain()
-        {
-            PlayerLoop.ApplicationPause(true);
-            StartTests.Restart();
-            return Start();
+            base.Dispose();
         }
 
         private static AY_DialogView Press(AY_View view, string button, string opens = null)
