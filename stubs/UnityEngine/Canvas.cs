@@ -4,42 +4,18 @@ namespace UnityEngine
 {
     public class Canvas : Behaviour
     {
-        private bool m_OverrideSorting;
-        private string m_SortingLayerName = "Default";
-        private int m_SortingOrder;
-        private Camera m_WorldCamera;
+        public bool overrideSorting { get; set; }
 
-        public bool overrideSorting
-        {
-            get { return m_OverrideSorting; }
-            set { m_OverrideSorting = value; }
-        }
+        public string sortingLayerName { get; set; } = "Default";
 
-        public string sortingLayerName
-        {
-            get { return m_SortingLayerName; }
-            set { m_SortingLayerName = value; }
-        }
+        public int sortingOrder { get; set; }
 
-        public int sortingOrder
-        {
-            get { return m_SortingOrder; }
-            set { m_SortingOrder = value; }
-        }
-
-        public Camera worldCamera
-        {
-            get { return m_WorldCamera; }
-            set { m_WorldCamera = value; }
-        }
+        public Camera worldCamera { get; set; }
     }
 
     public class CanvasGroup : Behaviour
     {
         private float m_Alpha = 1f;
-        private bool m_Interactable = true;
-        private bool m_BlocksRaycasts = true;
-        private bool m_IgnoreParentGroups;
 
         public float alpha
         {
@@ -47,23 +23,11 @@ namespace UnityEngine
             set { m_Alpha = Mathf.Clamp01(value); }
         }
 
-        public bool interactable
-        {
-            get { return m_Interactable; }
-            set { m_Interactable = value; }
-        }
+        public bool interactable { get; set; } = true;
 
-        public bool blocksRaycasts
-        {
-            get { return m_BlocksRaycasts; }
-            set { m_BlocksRaycasts = value; }
-        }
+        public bool blocksRaycasts { get; set; } = true;
 
-        public bool ignoreParentGroups
-        {
-            get { return m_IgnoreParentGroups; }
-            set { m_IgnoreParentGroups = value; }
-        }
+        public bool ignoreParentGroups { get; set; }
     }
 
     public class Camera : Behaviour
