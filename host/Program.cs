@@ -265,7 +265,7 @@ namespace RalbeVex.Host
         }
 
         /// <summary>
-        /// The open views with the tutorials and texts they show; in a level, the board's letters too.
+        /// The open views with the tutorials, texts and switches they show; in a level, the board's letters too.
         /// </summary>
         static string Show()
         {
@@ -279,7 +279,7 @@ namespace RalbeVex.Host
                     {
                         lines.Add("  tutorial " + c.name);
                     }
-                    string text = c is Text ? ((Text)c).text : c is TMP_Text ? ((TMP_Text)c).text : null;
+                    string text = c is Text ? ((Text)c).text : c is TMP_Text ? ((TMP_Text)c).text : c is AY_Toggle ? (((AY_Toggle)c).isOn ? "on" : "off") : null;
                     if (!string.IsNullOrEmpty(text) && !(c is TMP_Text && c.GetComponentInParent<ToBeWipedBtnBehaviour>() != null))
                     {
                         lines.Add("  " + c.name + ": " + text.Replace("\n", " "));

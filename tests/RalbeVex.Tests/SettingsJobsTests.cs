@@ -114,9 +114,8 @@ namespace RalbeVex.Tests
             Assert.False(battle.music.isOn);
             Assert.True(battle.sound.isOn);
 
-            // The toggle calls the screen's handler, as it is wired in the inspector.
+            // The switch calls the screen's handler, as its prefab wires it.
             Click(battle.music);
-            battle.OnBtnMusicClick(battle.music);
 
             Assert.False(AudioHelper.musicMute);
             AudioSource music = GameObject.Find("AudioHelper").GetComponents<AudioSource>()[0];

@@ -22,6 +22,7 @@ namespace UnityEngine.Events
 
         public void Invoke()
         {
+            InvokePersistentCalls();
             foreach (Delegate d in GetCalls())
             {
                 ((UnityAction)d)();
@@ -48,6 +49,7 @@ namespace UnityEngine.Events
 
         public void Invoke(T0 arg0)
         {
+            InvokePersistentCalls();
             foreach (Delegate d in GetCalls())
             {
                 ((UnityAction<T0>)d)(arg0);
@@ -74,6 +76,7 @@ namespace UnityEngine.Events
 
         public void Invoke(T0 arg0, T1 arg1)
         {
+            InvokePersistentCalls();
             foreach (Delegate d in GetCalls())
             {
                 ((UnityAction<T0, T1>)d)(arg0, arg1);
@@ -100,6 +103,7 @@ namespace UnityEngine.Events
 
         public void Invoke(T0 arg0, T1 arg1, T2 arg2)
         {
+            InvokePersistentCalls();
             foreach (Delegate d in GetCalls())
             {
                 ((UnityAction<T0, T1, T2>)d)(arg0, arg1, arg2);
