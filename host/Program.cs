@@ -57,7 +57,7 @@ namespace RalbeVex.Host
             }
         }
 
-        static string Run(string command, string arg)
+        public static string Run(string command, string arg)
         {
             switch (command)
             {
@@ -123,7 +123,8 @@ namespace RalbeVex.Host
 
         /// <summary>
         /// Clicks NAME; where the top view's blank prefab lacks it, a button of that name on the
-        /// view is pressed, and the view routes it as its own buttons. A tutorial shown in the view
+        /// view is pressed, and the view routes it as its own buttons, unless the view holds an
+        /// object routed to the same handler that is hidden or takes no input. A tutorial shown in the view
         /// whose blank prefab lacks its own button takes the press first, where it has the handler
         /// the view's naming rule gives (btn_Continue: OnBtnContinueClick), as its button was wired.
         /// </summary>
@@ -138,10 +139,19 @@ namespace RalbeVex.Host
                 return "tapped " + name;
             }
             AY_View top = AY_ViewManager.main.GetCurrScreenOrDialog();
-            if (target == null && top != null && top.GetComponentsInChildren<Transform>(true).Any(t => t.name == name))
+            if (target == null && top != null)
             {
-                // The view has the object but does not show it, so nothing can be pressed there.
-                return name + " is not shown";
+                // The view holds the object, or one that its naming rule routes to the same handler
+                // (btnWatch and btn_Watch): the tap follows that object, and where the view does not
+                // show it, nothing can be pressed there.
+                Transform held = top.GetComponentsInChildren<Transform>(true)
+                    .Where(t => t.name == name || ButtonTail(t.name) == ButtonTail(name))
+                    .OrderBy(t => !t.gameObject.activeInHierarchy).FirstOrDefault();
+                if (held != null && !held.gameObject.activeInHierarchy)
+                {
+                    return name + " is not shown";
+                }
+                target = held == null ? null : held.gameObject;
             }
             GameObject stand = null;
             if (target == null || target.GetComponent<IPointerClickHandler>() == null)
@@ -167,13 +177,16 @@ namespace RalbeVex.Host
                 target = stand;
             }
             AY_Button[] buttons = target.GetComponents<AY_Button>();
-            string answer = buttons.Length > 0 && !buttons[0].Interactable ? name + " takes no input now" : "tapped " + name;
-            Click(target);
+            bool refused = buttons.Length > 0 && !buttons[0].Interactable;
+            if (!refused)
+            {
+                Click(target);
+            }
             if (stand != null)
             {
                 UnityEngine.Object.Destroy(stand);
             }
-            return answer;
+            return refused ? name + " takes no input now" : "tapped " + name;
         }
 
         /// <summary>Types TEXT into the active input field NAME, as the phone's keyboard does.</summary>

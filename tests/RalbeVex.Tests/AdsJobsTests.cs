@@ -1,4 +1,5 @@
 using System;
+using RalbeVex.Host;
 using RalbeVex.Public;
 using SelbeRix.Ads;
 using SYVORIX;
@@ -58,6 +59,16 @@ namespace RalbeVex.Tests
                 }
             }
             return null;
+        }
+
+        [Fact]
+        public void ATapOnTheLockedSlotByTheNameItsHandlerTakesPressesNothing()
+        {
+            Press(StartAt(5, 0), "Play", "LevelPlayDialog");
+
+            Assert.Equal("btn_Slot takes no input now", Program.Run("tap", "btn_Slot"));
+            PlayerLoop.Seconds(1.5f);
+            Assert.Null(Dialog("SlotMachine"));
         }
 
         [Fact]
