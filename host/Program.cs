@@ -15,7 +15,7 @@ namespace RalbeVex.Host
     /// <summary>
     /// The game's start: builds the scene, runs frames, and plays the player's part from commands
     /// on standard input, one a line: tap NAME, type NAME TEXT, down NAME, enter NAME, up, back,
-    /// wait S, show, quit.
+    /// wait S, show, pause, resume, quit.
     /// </summary>
     public static class Program
     {
@@ -82,10 +82,19 @@ namespace RalbeVex.Host
                     return "ok";
                 case "show":
                     return Show();
+                case "pause":
+                    // As when the player presses the phone's home key: focus goes, then the app pauses.
+                    PlayerLoop.ApplicationFocus(false);
+                    PlayerLoop.ApplicationPause(true);
+                    return "paused";
+                case "resume":
+                    PlayerLoop.ApplicationPause(false);
+                    PlayerLoop.ApplicationFocus(true);
+                    return "resumed";
                 case "type":
                     return Type(arg);
                 default:
-                    return "commands: tap NAME, type NAME TEXT, down NAME, enter NAME, up, back, wait S, show, quit";
+                    return "commands: tap NAME, type NAME TEXT, down NAME, enter NAME, up, back, wait S, show, pause, resume, quit";
             }
         }
 
