@@ -19,7 +19,7 @@ namespace RalbeVex.Tests
         {
             List<Mission> missions = MissionManager.Instance.GetLevelMissionInfo(17);
 
-            Assert.Equal(new[] { "L17_1", "L17_2" }, missions.Select(m => m.ID).OrderBy(id => id));
+            Assert.Equal(new[] { "L17_1" }, missions.Select(m => m.ID));
             Mission first = missions.Single(m => m.ID == "L17_1");
             Assert.Equal(3, first.aimCollections.Count);
             Assert.All(first.aimCollections.Values, count => Assert.Equal(13, count));
@@ -28,7 +28,7 @@ namespace RalbeVex.Tests
         }
 
         [Fact]
-        public void EveryLevelHasMissionsForCandiesItCanDrop()
+        public void EveryMissionOfALevelStartsAndAsksForCandiesItCanDrop()
         {
             foreach (LevelInfo level in LevelsDataMngr.Instance.levelsDic.Values)
             {
@@ -36,6 +36,21 @@ namespace RalbeVex.Tests
 
                 Assert.NotEmpty(collections);
                 Assert.All(collections, id => Assert.Contains(id, level.candyList));
+
+                // The battle starts the lowest order, and each started mission starts its children.
+                List<Mission> missions = MissionManager.Instance.GetLevelMissionInfo(level.levelID);
+                HashSet<string> started = new HashSet<string>();
+                Queue<Mission> next = new Queue<Mission>(MissionManager.GetLevelRankZeroShouldActiveMissions(missions));
+                while (next.Count > 0)
+                {
+                    Mission m = next.Dequeue();
+                    started.Add(m.ID);
+                    foreach (string child in m.subMissions ?? new List<string>())
+                    {
+                        next.Enqueue(MissionManager.Instance.allMissions[child]);
+                    }
+                }
+                Assert.Equal(missions.Select(m => m.ID).OrderBy(id => id), started.OrderBy(id => id));
             }
         }
 
