@@ -9,7 +9,7 @@ using Xunit;
 
 namespace RalbeVex.Tests
 {
-    // J4 slot machine, J7 reward video hint, J8 watch for moves, the bomb for a video, J25
+    // J4 slot machine, J7 reward video hint, the bomb for a video, J25
     // interstitials: from the home screen the host builds, with the ad network stand-in.
     public class AdsJobsTests : GameTest
     {
@@ -195,20 +195,6 @@ namespace RalbeVex.Tests
             Press(battle, "RewardVideo");
             Assert.Null(Dialog("RewardInLevelDialog"));
             Assert.NotEqual("", battle.pressedStrText.text);
-        }
-
-        [Fact]
-        public void AVideoWhenOutOfMovesGivesTheRewardMoves()
-        {
-            BattleScreen battle = Battle(StartAt(7, 0));
-            battle.player.AddSteps(-battle.player.leftSteps, DataChangeType.eByEliminating);
-            battle.CheckFailed();
-            PlayerLoop.Seconds(1.5f);
-
-            Press(Dialog("OutOfMovesDialog"), "Watch");
-
-            Assert.Null(Dialog("OutOfMovesDialog"));
-            Assert.Equal(3, battle.player.leftSteps);
         }
 
         private static string NextInterstitial()

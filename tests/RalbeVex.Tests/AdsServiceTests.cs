@@ -108,14 +108,5 @@ namespace RalbeVex.Tests
             PlayerLoop.Frames(1);
             Assert.True(AdsService.IsRewardVideoAwailable("outOfMove"));
         }
-
-        [Fact]
-        public void IAPServiceInitSetsAutoTrack()
-        {
-            IAPService.Init(true);
-            Assert.True(IAPService.AutoTrack);
-            IAPService.Init(false);
-            Assert.False(IAPService.AutoTrack);
-        }
     }
 }

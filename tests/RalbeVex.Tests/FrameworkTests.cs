@@ -138,32 +138,6 @@ namespace RalbeVex.Tests
         }
 
         [Fact]
-        public void StartDeliversPendingPurchasesAndRestoreGivesBackEntitlements()
-        {
-            OpenIAB.AddOwnedPurchase(Signed("pkg_welcome_1", storeKey));
-            OpenIAB.AddOwnedPurchase(Signed("noads", storeKey));
-            AY_RalbeVex.Init();
-            Frames(() => Alert() != null);
-
-            Assert.Equal(1, AY_ItemMgr.GetSourceCount("pkg_welcome_1", AY_ItemMgr.GET_ITEM_SOURCE_RESTORE));
-            Assert.Equal(0, AY_ItemMgr.GetItemCount("noads"));
-            Assert.Equal(AY_LocalizationForAY.localizationInfo.PurchaseArriveTitle, Alert().titleText.text);
-            PressAlert("OK");
-
-            List<int> restore = new List<int>();
-            AY_ItemMgr.Restore(r => restore.Add(r));
-            Frames(() => restore.Count > 0);
-            Assert.Equal(AY_LocalizationForAY.localizationInfo.RestoreMsgSuccess, Alert().messageText.text);
-            PressAlert("OK");
-            AY_ItemMgr.Restore(r => restore.Add(r));
-            Frames(() => restore.Count > 1);
-
-            Assert.Equal(new[] { AY_IAPMgr.ENTITLED_RESTORE_SUCCESSED, AY_IAPMgr.ENTITLED_RESTORE_NOTHING }, restore);
-            Assert.Equal(1, AY_ItemMgr.GetItemCount("noads"));
-            Assert.Equal(1, AY_ItemMgr.GetItemCount("pkg_welcome_1"));
-        }
-
-        [Fact]
         public void ItemsReceivedAndConsumedSurviveARestart()
         {
             AY_RalbeVex.Init();

@@ -37,6 +37,7 @@ namespace RalbeVex.Tests
                 GoodsManager.IncreaseCoin(1000, AY_ItemMgr.GET_ITEM_SOURCE_SEND);
             });
             OutOfLivesDialog dialog = Assert.IsType<OutOfLivesDialog>(Press(home, "Play", "OutOfLivesDialog"));
+            Assert.Null(Dialog("LevelPlayDialog"));
             Assert.Equal("900", dialog.coinCountText.text);
 
             Press(dialog, "Refill");

@@ -128,19 +128,6 @@ namespace RalbeVex.Tests
         }
 
         [Fact]
-        public void WithNoLivesPlayOpensOutOfLivesInstead()
-        {
-            HomeScreen home = StartAt(1);
-            HPMgr.ConsumeHP(HPMgr.GetItemHeartCount());
-
-            Press(home, "Play");
-
-            Assert.NotNull(AY_ViewManager.main.GetDialog("OutOfLivesDialog"));
-            Assert.IsType<HomeScreen>(AY_ViewManager.main.GetCurrScreen());
-            Assert.Null(AY_ViewManager.main.GetDialog("LevelPlayDialog"));
-        }
-
-        [Fact]
         public void AWordOfTheListScoresCollectsItsCandiesAndRefillsTheBoard()
         {
             BattleScreen battle = Play(StartAt(1));

@@ -131,6 +131,12 @@ namespace RalbeVex.Tests
             Assert.Equal(AY_LocalizationForAY.localizationInfo.RestoreMsgSuccess, alert.messageText.text);
             Assert.Equal(1, AY_ItemMgr.GetItemCount("noads"));
             Assert.True(shop.noAdsGo == null);
+
+            // What was restored once is not restored again.
+            Press(alert, "OK");
+            alert = Assert.IsType<AY_AlertDialog>(Press(shop, "Restore", AY_Utils.ALERT_DIALOG));
+            Assert.Equal(AY_LocalizationForAY.localizationInfo.RestoreMsgNothing, alert.messageText.text);
+            Assert.Equal(1, AY_ItemMgr.GetItemCount("noads"));
         }
 
         [Fact]

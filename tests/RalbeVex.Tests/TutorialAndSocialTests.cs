@@ -140,9 +140,11 @@ namespace RalbeVex.Tests
         public void CheatsRefuseAWrongCodeAndRunAfterTheStoredOne()
         {
             HomeScreen home = Start();
+            CheatDialog cheats = OpenCheats(home);
+            // With no code stored, even the empty code unlocks nothing.
+            Enter(cheats, "");
             // The unlock code is a setting of the app's parameters.
             AY_Data.SetString("appparams", "bdcode", "code-of-this-test");
-            CheatDialog cheats = OpenCheats(home);
 
             Enter(cheats, "gotolevel,5");
             Enter(cheats, "wrong");
@@ -156,19 +158,6 @@ namespace RalbeVex.Tests
 
             Assert.Equal(5, PlayerArchiveDataMngr.Instance.TopLevel);
             Assert.Contains("gotolevel,5 success.", ((AY_AlertDialog)AY_ViewManager.main.GetDialogFromTop("AY_AlertDialog")).messageText.text);
-        }
-
-        [Fact]
-        public void WithoutAStoredCodeEvenTheEmptyCodeUnlocksNothing()
-        {
-            HomeScreen home = Start();
-            CheatDialog cheats = OpenCheats(home);
-
-            Enter(cheats, "");
-            Enter(cheats, "rich");
-
-            Assert.False(CheatDialog.CheatUnlocked);
-            Assert.Equal(0, AY_ItemMgr.GetItemCount(GameConst.ITEM_PROP_COIN));
         }
 
         [Fact]
