@@ -153,8 +153,9 @@ namespace RalbeVex.Host
                 // The view holds the object, or one that its naming rule routes to the same handler
                 // (btnWatch and btn_Watch): the tap follows that object, and where the view does not
                 // show it, nothing can be pressed there.
+                string tail = ButtonTail(name);
                 Transform held = top.GetComponentsInChildren<Transform>(true)
-                    .Where(t => t.name == name || ButtonTail(t.name) == ButtonTail(name))
+                    .Where(t => ButtonTail(t.name) == tail)
                     .OrderBy(t => !t.gameObject.activeInHierarchy).FirstOrDefault();
                 if (held != null && !held.gameObject.activeInHierarchy)
                 {
