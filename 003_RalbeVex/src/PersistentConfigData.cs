@@ -1,5 +1,6 @@
 using RalbeVex.Public;
 using System;
+using System.Globalization;
 using UnityEngine;
 
 /// <summary>
@@ -87,7 +88,7 @@ public static class PersistentConfigData
             float[] info = new float[3];
             for (int i = 0; i < info.Length; i++)
             {
-                info[i] = float.Parse(values[i]);
+                info[i] = float.Parse(values[i], CultureInfo.InvariantCulture);
             }
 
             return info;

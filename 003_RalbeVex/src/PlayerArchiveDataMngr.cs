@@ -113,6 +113,7 @@ public class PlayerArchiveDataMngr
 		if (currentItemCount < itemCount)
 		{
 			Debug.LogError("not enough item .. ");
+			return;
 		}
 		currentItemCount -= itemCount;
 		data.SetString(itemType.ToString(), currentItemCount.ToString(), true);
@@ -212,7 +213,7 @@ public class PlayerArchiveDataMngr
 
 	public int StarCount
 	{
-		get { return GetCommonDataAsInt(ArvhiveCommonProps.eTotalStarsGained, 1); }
+		get { return GetCommonDataAsInt(ArvhiveCommonProps.eTotalStarsGained, 0); }
 		set
 		{
 			SetCommonData(ArvhiveCommonProps.eTotalStarsGained.ToString(), value.ToString());
@@ -253,8 +254,8 @@ public class PlayerArchiveDataMngr
 			}
 			else
 			{
-				// A missing key returns the parent node's JSON text, not defaultValue.
-				return jsonPart.ToString();
+				// A missing key returns defaultValue.
+				return defaultValue;
 			}
 		}
 		if (null != jsonPart)
@@ -280,7 +281,7 @@ public class PlayerArchiveDataMngr
 		key = levelID + "." + key;
 		string[] allkeys = key.Split(new char[] { '.' }, StringSplitOptions.RemoveEmptyEntries);
 		// Unlike GetLevelData, this never creates a missing level. When a step is missing it
-		// returns the deepest node it found.
+		// returns the missing node, which a value set on it adds under its key.
 		JSONNode jsonPart = data.GetJsonNode(allkeys[0]);
 		JSONNode jsonTemp = null;
 		for (int i = 1; i < allkeys.Length; i++)
@@ -292,7 +293,7 @@ public class PlayerArchiveDataMngr
 			}
 			else
 			{
-				return jsonPart;
+				return jsonTemp;
 			}
 		}
 		if (null != jsonPart)
@@ -334,16 +335,21 @@ public class PlayerArchiveDataMngr
 	}
 
 	/// <summary>
-	/// The stored value must parse as an int, e.g. "3" with del -1 becomes "2". Nothing is saved
-	/// here. The hook runs for any non-zero del.
+	/// The stored value must parse as an int, e.g. "3" with del -1 becomes "2", and a missing one
+	/// counts as "0". It saves when saveNow is set. The hook runs for any non-zero del.
 	/// </summary>
 	public void AddLevelData(string levelID, string key, int del, bool updateViewNow = true, bool saveNow = true)
 	{
 		//缓存旧的值
-		string oldValue = GetLevelData(levelID, key, string.Empty);
+		string oldValue = GetLevelData(levelID, key, "0");
 
 		JSONNode node = GetLevelDataNode(levelID, key);
-		node.Value = (int.Parse(node.Value) + del).ToString();
+		node.Value = (int.Parse(oldValue) + del).ToString();
+
+		if (saveNow)
+		{
+			data.Save();
+		}
 
 		if (del!=0)
 		{

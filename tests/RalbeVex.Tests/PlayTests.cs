@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using RalbeVex.Host;
 using RalbeVex.Public;
+using SimpleJSON;
 using SYVORIX.UIFrame;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -130,6 +132,8 @@ namespace RalbeVex.Tests
         [Fact]
         public void AWordOfTheListScoresCollectsItsCandiesAndRefillsTheBoard()
         {
+            // On a phone set to French, whose decimal separator is a comma.
+            CultureInfo.CurrentCulture = CultureInfo.GetCultureInfo("fr-FR");
             BattleScreen battle = Play(StartAt(1));
             string before = Board(battle);
             List<ToBeWipedBtnBehaviour> word = Cells(battle, "HEART");
@@ -144,6 +148,16 @@ namespace RalbeVex.Tests
             Assert.Equal((5 - yellow).ToString(), battle.collectionTargets[0].GetComponentInChildren<TMPro.TextMeshProUGUI>(true).text);
             Assert.NotEqual(before, Board(battle));
             Assert.Equal(6, battle.letterBtnBehaviours.Count(b => b.letter.text.Length == 1));
+        }
+
+        [Fact]
+        public void ALevelSavedWithoutItsTryCountStartsAndCountsTheTry()
+        {
+            HomeScreen home = Start();
+            PlayerArchiveDataMngr.Instance.data.persistentJsonNode["1"] = JSONNode.Parse("{\"ePackID\":\"1\"}");
+
+            Assert.Equal("20", Play(home).leftSteps.text);
+            Assert.Equal("1", PlayerArchiveDataMngr.Instance.GetLevelData("1", ArvhiveLevelProps.eTryTimes.ToString()));
         }
 
         [Fact]
