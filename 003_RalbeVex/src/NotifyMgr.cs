@@ -151,10 +151,10 @@ public class NotifyMgr
         AY_Data.SetString("apprecorder", "LastFullLifeTime", time.ToString(), true);
         if (time > DateTime.Now)
         {
-            // Passes day offset 1 when the target is 24 hours or more away, otherwise 0, and hour
-            // and minute from the target time; offsets beyond one day are not kept.
-            if ((time - DateTime.Now).Days > 0)
-                AY_Notification.AddNotification(title, message, ticker, message, fullLifeNotificationId, 1
+            // Passes the day offset from today's date to the target's date, and hour and minute
+            // from the target time.
+            if ((time.Date - DateTime.Now.Date).Days > 0)
+                AY_Notification.AddNotification(title, message, ticker, message, fullLifeNotificationId, (time.Date - DateTime.Now.Date).Days
                     , time.Hour, time.Minute, NotifyRepeatMode.None, GetNotifySourceJson(fullLifeNotificationId));
             else
                 AY_Notification.AddNotification(title, message, ticker, message, fullLifeNotificationId, 0
@@ -217,11 +217,11 @@ public class NotifyMgr
         string lastHpTime = AY_Data.GetString("apprecorder", "LastFullLifeTime");
         if (!string.IsNullOrEmpty(lastHpTime))
         {
-            // Parse throws if the stored string is not a valid date in the current culture.
-            DateTime preTime = DateTime.Parse(lastHpTime);
-            // A stored time in the future, such as after a backward clock change, is reset to one
-            // day ago so the next day check passes.
-            if ((DateTime.Now - preTime).TotalSeconds < 0)
+            DateTime preTime;
+            // A stored time in the future, such as after a backward clock change, or one that is
+            // not a valid date in the current culture, is reset to one day ago so the next day
+            // check passes.
+            if (!DateTime.TryParse(lastHpTime, out preTime) || (DateTime.Now - preTime).TotalSeconds < 0)
             {
                 DateTime before1Day = DateTime.Now.AddDays(-1);
                 AY_Data.SetString("apprecorder", "LastFullLifeTime", before1Day.ToString(), true);

@@ -1,3 +1,5 @@
+using System;
+using System.Globalization;
 using RalbeVex.Host;
 using RalbeVex.Public;
 using SelbeRix.Ads;
@@ -43,6 +45,8 @@ namespace RalbeVex.Tests
             Start();
             PlayerArchiveDataMngr.Instance.TopLevel = 3;
             GoodsManager.IncreaseCoin(120, AY_ItemMgr.GET_ITEM_SOURCE_SEND);
+            // A time saved while the phone was set to French.
+            AY_Data.SetString("apprecorder", "LastFullLifeTime", new DateTime(2026, 1, 20).ToString(CultureInfo.GetCultureInfo("fr-FR")), true);
             PlayerLoop.ApplicationPause(true);
 
             Restart();
@@ -50,6 +54,7 @@ namespace RalbeVex.Tests
 
             Assert.Equal("3", home.levelText.text);
             Assert.Equal("120", home.CoinCountText.text);
+            Assert.True(AdsService.IsInterstitialAvailable(AdsTag.levelComplete.ToString()));
         }
     }
 }
