@@ -140,7 +140,10 @@ namespace RalbeVex.Tests
         [Fact]
         public void ItemsReceivedAndConsumedSurviveARestart()
         {
+            // A count the older version kept in its data store moves to the item file.
+            AY_Data.SetInt("ay_item_recorder", "hint", 7, true);
             AY_RalbeVex.Init();
+            Assert.Equal(7, AY_ItemMgr.GetItemCount("hint"));
             AY_ItemMgr.ReceiveItem("booster_bomb", 3, AY_ItemMgr.GET_ITEM_SOURCE_SEND);
             bool consumed = true;
             AY_ItemMgr.ConsumeItem("booster_bomb", 5, ok => consumed = ok);
@@ -166,6 +169,7 @@ namespace RalbeVex.Tests
             Assert.Equal(MailStatus.Unread, unread[0].mailStatus);
 
             AY_Mail.ReadMail(unread[0]);
+            AY_Mail.ReadMail(unread[0]);
             Assert.Equal(2, AY_ItemMgr.GetItemCount("booster_bomb"));
             Assert.Equal(2, AY_ItemMgr.GetSourceCount("booster_bomb", AY_ItemMgr.GET_ITEM_SOURCE_MAIL_LOCAL));
             Assert.Empty(MailService.GetAllUnreadMail());
@@ -184,8 +188,10 @@ namespace RalbeVex.Tests
             List<int> codes = new List<int>();
 
             OpenIAB.SucceedNextPurchase(Signed("pkg_monthcard", storeKey));
-            AY_MonthCard.PurchaseMonthCard("pkg_monthcard", r => codes.Add(r));
+            int days = 0;
+            AY_MonthCard.PurchaseMonthCard("pkg_monthcard", r => { codes.Add(r); days = AY_MonthCard.GetRewardRemainDays("pkg_monthcard"); });
             Frames(() => codes.Count > 0);
+            Assert.Equal(30, days);
             AY_MonthCard.PurchaseMonthCard("pkg_monthcard", r => codes.Add(r));
 
             Assert.Equal(new[] { AY_IAPMgr.PURCHASE_RESULT_SUCCESSED, AY_IAPMgr.PURCHASE_RESULT_ALREADY_HAD_ONE }, codes);

@@ -412,8 +412,8 @@ namespace RalbeVex.Public
             }
         }
         /// <summary>
-        /// Copies a count from the old recorder only when that value is &gt;= 0 and the current
-        /// count reads exactly -1. The copy is not saved here.
+        /// Copies a count from the old recorder only when that value is &gt;= 0 and the item has no
+        /// entry yet, read as -1. The copy is not saved here.
         /// </summary>
         public static void TransferItemDataToNewSrc(string oldItemRecorder, params string[] itemIds)
         {
@@ -421,7 +421,7 @@ namespace RalbeVex.Public
             foreach (string itemId in itemIds)
             {
                 int oldVal = AY_Data.GetInt(oldItemRecorder, itemId, initVal);
-                int val = GetItemCount(itemId);
+                int val = allItems.itemList.Exists(p => p.itemID == itemId) ? GetItemCount(itemId) : initVal;
                 if (oldVal != initVal && oldVal >= 0 && val == initVal)
                 {
                     SetItemCount(itemId, oldVal, false);

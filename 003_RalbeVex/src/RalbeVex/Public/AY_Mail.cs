@@ -157,11 +157,11 @@ namespace RalbeVex.Public
 
         /// <summary>
         /// The mail is marked read and saved before its actions run, so it stays read even if the
-        /// actions fail to parse.
+        /// actions fail to parse. A mail already read grants nothing again.
         /// </summary>
         public static void ReadMail(AY_MailData mailData)
         {
-            if (mailData != null)
+            if (mailData != null && mailData.mailStatus == MailStatus.Unread)
             {
                 //标记为已读
                 mailData.mailStatus = MailStatus.Readed;

@@ -248,8 +248,8 @@ namespace RalbeVex.Public
 		public int RewardRemainDays()
 		{
 			// Whole days from the last collected day to the last term day. Example: a 30-day term
-			// with days 1 to 10 collected gives 29 - 9 = 20.
-			return (GetLastRewardDate() - AY_Utils.GetReadableTime(lastGainDateSec)).Days;
+			// with days 1 to 10 collected gives 29 - 9 = 20, and with none collected 30.
+			return (GetLastRewardDate() - (lastGainDateSec < effectDateSec ? AY_Utils.GetReadableTime(effectDateSec).AddDays(-1) : AY_Utils.GetReadableTime(lastGainDateSec))).Days;
 		}
 
 		private DateTime GetLastRewardDateTime()
