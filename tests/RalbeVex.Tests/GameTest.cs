@@ -18,6 +18,9 @@ namespace RalbeVex.Tests
         // The data folder, for tests that read the files the game wrote there.
         protected readonly string dataDir;
 
+        // The phone's culture, which a test may change and which is set back when it ends.
+        private readonly System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
+
         // name tells the data folder apart; restart is false for tests that reset only the part of
         // the game they use.
         protected GameTest(string name, bool restart = true)
@@ -32,6 +35,7 @@ namespace RalbeVex.Tests
 
         public virtual void Dispose()
         {
+            System.Globalization.CultureInfo.CurrentCulture = culture;
             Environment.SetEnvironmentVariable("RALBEVEX_DATA", null);
             if (Directory.Exists(dataDir))
             {
