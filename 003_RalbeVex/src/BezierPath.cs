@@ -115,8 +115,9 @@ public class BezierPath
             totalDist += segment.lengths[i];
             if (totalDist >= dist)
             {
-                // With 200 entries, reaching dist at i = 50 gives t = 0.25.
-                curT = (float)i / tLength;
+                // Entry i ends at t = (i + 1) / tLength: with 200 entries, reaching dist at i = 49
+                // gives t = 0.25.
+                curT = (float)(i + 1) / tLength;
                 break;
             }
         }
@@ -155,8 +156,9 @@ public class BezierPath
         for (int i = 0; i < posCountPerMeter; i++)
         {
             float validDist = dist * i;
-            // The curve index advances by at most one curve per sample.
-            if (validDist >= encodeDist)
+            // The curve index advances past every curve the sample's distance has gone beyond, so a
+            // curve shorter than dist may get no sample.
+            while (validDist >= encodeDist)
             {
                 totalDist += m_Curves[curveIndex].length;
                 curveIndex++;

@@ -256,25 +256,23 @@ public class BezierPathGraphic : MonoBehaviour
     }
     void AddTestPoint(Vector2 v)
     {
-        // Points farther than m_PointdDistanceMax from the container origin get no image, which
-        // can leave fewer images than track points.
-        if (v.magnitude <= m_PointdDistanceMax)
+        // Every point gets an image, so the images stay one per track point; one farther than
+        // m_PointdDistanceMax from the container origin gets its image disabled.
+        GameObject go = new GameObject("pt");
+        go.transform.parent = m_TrackContainer;
+        go.transform.localScale = Vector3.one;
+        go.transform.localPosition = v;
+        Image img = go.AddComponent<Image>();
+        if (m_TrackTutorialSprite != null)
         {
-            GameObject go = new GameObject("pt");
-            go.transform.parent = m_TrackContainer;
-            go.transform.localScale = Vector3.one;
-            go.transform.localPosition = v;
-            Image img = go.AddComponent<Image>();
-            if (m_TrackTutorialSprite != null)
-            {
-                img.sprite = m_TrackTutorialSprite;
-            }
-            img.raycastTarget = false;
-            img.SetNativeSize();
-            img.color = new Color(1, 1, 1, 1);
-            lineTutorialImage.Add(img);
-            go.SetActive(false);
+            img.sprite = m_TrackTutorialSprite;
         }
+        img.raycastTarget = false;
+        img.SetNativeSize();
+        img.color = new Color(1, 1, 1, 1);
+        img.enabled = v.magnitude <= m_PointdDistanceMax;
+        lineTutorialImage.Add(img);
+        go.SetActive(false);
     }
 
     /// <summary>
