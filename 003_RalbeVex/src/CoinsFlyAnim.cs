@@ -145,9 +145,9 @@ public class CoinsFlyAnim : MonoBehaviour
 
         Vector3 pos = srcTrans.position;
         pos.z = -1;
-        // x is set as an absolute world value near zero, not relative to srcTrans; only y follows
-        // the source. For example, Range giving 0.2 puts x at -0.2.
-        pos.x = -1 * UnityEngine.Random.Range(-0.3f, 0.3f);
+        // x and y both scatter around the source. For example, Range giving 0.2 puts x 0.2 left of
+        // it.
+        pos.x = srcTrans.position.x - 1 * UnityEngine.Random.Range(-0.3f, 0.3f);
         pos.y = srcTrans.position.y - 1 * UnityEngine.Random.Range(-0.15f, 0.15f);
         coin.transform.position = pos;
     }
