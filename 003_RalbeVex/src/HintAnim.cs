@@ -44,8 +44,8 @@ public class HintAnim
     /// <param name="animNow">直接播放动画=true 改变HintCount后 再播放 =false</param>
     public void IncreaseHint(int count, bool animNow = true)
     {
-        // count replaces the stored value; it is not added to it.
-        hintCount = count;
+        // count is added to the hints gained this level.
+        hintCount += count;
         // With animNow false the caller can change the count first and play later through
         // PlayHintTextIncreaseAnim.
         if (animNow)
