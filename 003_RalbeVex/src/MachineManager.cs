@@ -94,7 +94,7 @@ public class MachineManager : MonoBehaviour
                 // should delete intence but not list entry;
                 if (entry.Value[i] != null)
                 {
-                    DestroyObject(entry.Value[i]);
+                    DestroyObject(entry.Value[i].gameObject);
                 }
             }
         }
@@ -134,9 +134,6 @@ public class MachineManager : MonoBehaviour
                 {
                     time = entry.Value[i].actionUsedTime;
                 }
-                // The break leaves the inner loop after the first entry, so only index 0 of each
-                // id's list is looked at.
-                break;
             }
         }
         return time;
@@ -150,10 +147,10 @@ public class MachineManager : MonoBehaviour
             DestroyObject(target.gameObject);
             allLevelMachines.Remove(target);
         }
-        // This removes the whole list for the machine's id, not just this machine.
+        // This removes just this machine from its id's list; the other machines of the id stay.
         if (virtualMachines.ContainsKey(target.id))
         {
-            virtualMachines.Remove(target.id);
+            virtualMachines[target.id].Remove(target);
         }
     }
 }
