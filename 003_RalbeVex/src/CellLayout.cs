@@ -137,6 +137,7 @@ public class CellLayout : MonoBehaviour
         string[] s = currentPos.Split(new char[] { '|' }, System.StringSplitOptions.RemoveEmptyEntries);
         int rowNum = int.Parse(s[0]);
         int colNum = int.Parse(s[1]);
+        int centre = halfLenth + 1;
         switch (direction)
         {
             case MoveDirection.eUp:     // 向上
@@ -146,20 +147,27 @@ public class CellLayout : MonoBehaviour
                 colNum += 1;
                 break;
             // Left and right neighbours shift the in-column index because of the half-spacing
-            // stagger.
+            // stagger: a step away from the centre column keeps the index going down and lowers it
+            // going up, a step toward it keeps it going up and raises it going down.
             case MoveDirection.eLeftUp:    // 左上
                 rowNum -= 1;
-                colNum -= 1;
+                if (rowNum < centre)
+                    colNum -= 1;
                 break;
             case MoveDirection.eLeftDown: // 左下
                 rowNum -= 1;
+                if (rowNum >= centre)
+                    colNum += 1;
                 break;
             case MoveDirection.eRightUp:     // 右上
                 rowNum += 1;
-                colNum -= 1;
+                if (rowNum > centre)
+                    colNum -= 1;
                 break;
             case MoveDirection.eRightDown:    //右下
                 rowNum += 1;
+                if (rowNum <= centre)
+                    colNum += 1;
                 break;
             default:
                 break;
