@@ -18,6 +18,8 @@ public class BadNet : MonoBehaviour
 
 	private float speed = 60f;
 
+	private Coroutine flicker;
+
 	public bool Flickering
 	{
 		get
@@ -52,7 +54,7 @@ public class BadNet : MonoBehaviour
 		this.targetButton.interactable = false;
 		if (this.wifi != null)
 		{
-			base.StartCoroutine(this.Flicker());
+			this.flicker = base.StartCoroutine(this.Flicker());
 		}
 	}
 
@@ -64,9 +66,9 @@ public class BadNet : MonoBehaviour
 		}
 		this.btn.DOFade(1f, 0.5f);
 		this.targetButton.interactable = true;
-		if (this.wifi != null)
+		if (this.wifi != null && this.flicker != null)
 		{
-			base.StopCoroutine(this.Flicker());
+			base.StopCoroutine(this.flicker);
 		}
 		// Clearing this ends the while loop in Flicker on its next frame, which stops the
 		// spinning.

@@ -92,9 +92,9 @@ public class BubbleMachine : MachineCoverage
         base.OnValid();
         for (int i = 0; i < statesTags.Count; i++)
         {
-            // Uses '>' rather than '>=', so tags 0 through the generate speed are lit, which is
-            // one more than the count assigned just below.
-            if (i > PersistentConfigData.BubbleGenerateSpeed)
+            // Only the tags below the generate speed are lit, as many as the count assigned just
+            // below.
+            if (i >= PersistentConfigData.BubbleGenerateSpeed)
                 break;
             statesTags[i].SetActive(true);
         }

@@ -19,6 +19,14 @@ public class QuakeObject : MonoBehaviour
 		QuakeObject.allQuakedObject.Add(this);
 	}
 
+	private void OnDestroy()
+	{
+		if (QuakeObject.allQuakedObject != null)
+		{
+			QuakeObject.allQuakedObject.Remove(this);
+		}
+	}
+
 	private void Update()
 	{
 		this.leftTimeToQuake -= Time.deltaTime;
