@@ -85,6 +85,20 @@ namespace RalbeVex.Tests
         }
 
         [Fact]
+        public void AFirstScreenOpenedWithASlideSlidesInAlone()
+        {
+            AY_ViewManager manager = Scene.BuildViewRoot("");
+            manager.GotoScreenForward(Screen);
+            PlayerLoop.Seconds(0.3f);
+            Assert.True(manager.GetCurrScreen().transform.localPosition.x > 0);
+            PlayerLoop.Seconds(1f);
+
+            Assert.NotNull(manager.GetCurrScreen());
+            Assert.False(manager.IsTransiting());
+            Assert.Equal(Vector3.zero, manager.GetCurrScreen().transform.localPosition);
+        }
+
+        [Fact]
         public void DialogsStackModallyAndCloseFromTheTop()
         {
             AY_ViewManager manager = Scene.BuildViewRoot(Screen);

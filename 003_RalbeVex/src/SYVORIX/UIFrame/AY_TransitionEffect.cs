@@ -197,48 +197,61 @@ namespace SYVORIX.UIFrame
             // from 1080 back to its own position.
             if (effect.StartsWith("Slide"))
             {
+                // Without an outgoing view (a first screen) only B slides, so one completion is
+                // counted up front, as for the single-object effects below.
+                Vector3 posA = Vector3.zero;
+                if (goA != null)
+                {
+                    posA = goA.transform.localPosition;
+                }
+                else
+                {
+                    cmplCount++;
+                }
                 if (effect.Contains("ToRight"))
                 {
-                    posToA = goA.transform.localPosition.x + rect.width;
+                    posToA = posA.x + rect.width;
                     posToB = goB.transform.localPosition.x - rect.width;
                 }
                 else if (effect.Contains("ToLeft"))
                 {
-                    posToA = goA.transform.localPosition.x - rect.width;
+                    posToA = posA.x - rect.width;
                     posToB = goB.transform.localPosition.x + rect.width;
                 }
                 else if (effect.Contains("ToTop"))
                 {
-                    posToA = goA.transform.localPosition.y + rect.height;
+                    posToA = posA.y + rect.height;
                     posToB = goB.transform.localPosition.y - rect.height;
                 }
                 else if (effect.Contains("ToBottom"))
                 {
-                    posToA = goA.transform.localPosition.y - rect.height;
+                    posToA = posA.y - rect.height;
                     posToB = goB.transform.localPosition.y + rect.height;
                 }
                 else if(effect.Contains("None"))
                 {
                     // "None" keeps both positions, so the tweens only spend the duration before
                     // completing.
-                    posToA = goA.transform.localPosition.y;
-                    posToB = goB.transform.localPosition.y;
+                    posToA = posA.x;
+                    posToB = goB.transform.localPosition.x;
                 }
 
-                if (goA != null && goB != null)
+                if (goB != null)
                 {
                     if (effect.Contains("Top") || effect.Contains("Bottom"))
                     {
                         if (ease == Ease.INTERNAL_Custom)
                         {
-                            goA.transform.DOLocalMoveY(posToA, duration).SetEase(easeCurve).OnComplete(handleComplete);
+                            if (goA != null)
+                                goA.transform.DOLocalMoveY(posToA, duration).SetEase(easeCurve).OnComplete(handleComplete);
                             // From() treats posToB as B's start so B ends where it was placed
                             // before the transition.
                             goB.transform.DOLocalMoveY(posToB, duration).SetEase(easeCurve).From().OnComplete(handleComplete);
                         }
                         else
                         {
-                            goA.transform.DOLocalMoveY(posToA, duration).SetEase(ease).OnComplete(handleComplete);
+                            if (goA != null)
+                                goA.transform.DOLocalMoveY(posToA, duration).SetEase(ease).OnComplete(handleComplete);
                             goB.transform.DOLocalMoveY(posToB, duration).SetEase(ease).From().OnComplete(handleComplete);
                         }
                     }
@@ -246,12 +259,14 @@ namespace SYVORIX.UIFrame
                     {
                         if (ease == Ease.INTERNAL_Custom)
                         {
-                            goA.transform.DOLocalMoveX(posToA, duration).SetEase(easeCurve).OnComplete(handleComplete);
+                            if (goA != null)
+                                goA.transform.DOLocalMoveX(posToA, duration).SetEase(easeCurve).OnComplete(handleComplete);
                             goB.transform.DOLocalMoveX(posToB, duration).SetEase(easeCurve).From().OnComplete(handleComplete);
                         }
                         else
                         {
-                            goA.transform.DOLocalMoveX(posToA, duration).SetEase(ease).OnComplete(handleComplete);
+                            if (goA != null)
+                                goA.transform.DOLocalMoveX(posToA, duration).SetEase(ease).OnComplete(handleComplete);
                             goB.transform.DOLocalMoveX(posToB, duration).SetEase(ease).From().OnComplete(handleComplete);
                         }
                     }
