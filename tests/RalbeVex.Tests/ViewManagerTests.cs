@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 using RalbeVex.Host;
 using SYVORIX;
 using SYVORIX.AY_GridView;
@@ -176,6 +177,38 @@ namespace RalbeVex.Tests
             Assert.False(ok.Interactable);
             PlayerLoop.Seconds(1f);
             Assert.Equal(0, manager.GetDialogCount());
+        }
+
+        [Fact]
+        public void HudsAddedAndRemovedTogetherEachEnterAndLeaveOnce()
+        {
+            AY_ViewManager manager = Scene.BuildViewRoot(Screen);
+            GameObject[] prefabs = { new GameObject("TopHud"), new GameObject("CoinHud") };
+            foreach (GameObject prefab in prefabs)
+            {
+                prefab.AddComponent<RectTransform>();
+                prefab.AddComponent<AY_HudView>();
+                prefab.AddComponent<LifecycleRecorder>();
+            }
+            typeof(AY_ViewManager).GetField("prefabs", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(manager, prefabs);
+            manager.immediatelyDestroy = false;
+
+            manager.AddHud("TopHud", AY_EffectType.FadeIn);
+            manager.AddHud("CoinHud", AY_EffectType.FadeIn);
+            PlayerLoop.Seconds(1f);
+            AY_HudView top = manager.GetHud("TopHud");
+            AY_HudView coin = manager.GetHud("CoinHud");
+            manager.RemoveHud("TopHud", AY_EffectType.FadeOut);
+            manager.RemoveHud("CoinHud", AY_EffectType.FadeOut);
+            PlayerLoop.Seconds(1f);
+
+            var calls = new[] { "Init", "Load", "EnterBegin", "EnterEnd", "ExitBegin", "ExitEnd", "Unload" };
+            Assert.Equal(calls, top.GetComponent<LifecycleRecorder>().calls);
+            Assert.Equal(calls, coin.GetComponent<LifecycleRecorder>().calls);
+            Assert.Equal(0, manager.GetHudCount());
+            // The closed hud was kept, and comes back when it is added again.
+            manager.AddHud("TopHud");
+            Assert.Same(top, manager.GetHud("TopHud"));
         }
 
         [Fact]

@@ -586,7 +586,7 @@ namespace SYVORIX.UIFrame
 
             // Seven is the length of "(Clone)", so "ShopDialog(Clone)" becomes "ShopDialog".
             // SetDisableHudsInteractable matches on this GameObject name.
-            if (cacheView.gameObject.name.Substring(cacheView.gameObject.name.Length - 7) == "(Clone)")
+            if (cacheView.gameObject.name.EndsWith("(Clone)"))
             {
                 cacheView.gameObject.name = cacheView.gameObject.name.Substring(0, cacheView.gameObject.name.Length - 7);                
             }
@@ -1706,7 +1706,7 @@ namespace SYVORIX.UIFrame
 
                 AY_TransitionEffect.Transit(_currentScreenView.gameObject, resView.gameObject, 2, effectArgs,
                     OnHudOpenComplete,
-                    null);
+                    resView);
             }
             else
             {
@@ -1719,7 +1719,7 @@ namespace SYVORIX.UIFrame
 
         void OnHudOpenComplete(object args)
         {
-            hudViewList[hudViewList.Count - 1].OnEnterEnd();
+            (args as AY_HudView).OnEnterEnd();
         }
 
         public string GetCurrentHudName()
@@ -1773,8 +1773,8 @@ namespace SYVORIX.UIFrame
         }
 
         /// <summary>
-        /// Only one slot exists, so only one animated HUD removal can be tracked at a time. A
-        /// second RemoveHud overwrites the index before the first completes.
+        /// The index of the HUD last asked to close; each removal's completion is handed its own
+        /// view, so removals that overlap each close their own HUD.
         /// </summary>
         int hudClosingIndex = -1;
         public void RemoveHud(int index, Hashtable effectArgs)
@@ -1798,11 +1798,11 @@ namespace SYVORIX.UIFrame
             {
                 resView.OnExitBegin();
                 AY_TransitionEffect.Transit(resView.gameObject, _currentScreenView.gameObject, 1, effectArgs,
-                    OnHudCloseComplete, null);
+                    OnHudCloseComplete, resView);
             }
             else
             {
-                OnHudCloseComplete(null);
+                OnHudCloseComplete(resView);
             }
         }
 
@@ -1814,7 +1814,7 @@ namespace SYVORIX.UIFrame
 
         void OnHudCloseComplete(object args)
         {
-            AY_HudView resView = hudViewList[hudClosingIndex];
+            AY_HudView resView = args as AY_HudView;
             resView.OnExitEnd();
 
             CloseView(resView);
