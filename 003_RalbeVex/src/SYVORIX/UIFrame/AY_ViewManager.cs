@@ -767,7 +767,7 @@ namespace SYVORIX.UIFrame
         {
             if (GetDialogCount() > 0)
             {
-                return GetDialog(GetCurrDialogName());
+                return GetDialogFromTop(GetCurrDialogName());
             }
             else
             {
@@ -1510,12 +1510,13 @@ namespace SYVORIX.UIFrame
             DialogGroup newGroup = new DialogGroup(viewName, modal, overlay, dlgView, effectArgs, priority, priorityTag);
             newGroup.isOpening = true;
             dlgList.Add(newGroup);
-            // Placement works by swap, not by insertion. The new group, already appended last,
-            // trades places with the first entry ranked after it, and that entry moves to the top.
-            // Example with integer priorities: [A(2), B(3)] plus new C(1) gives [C, B, A]. Equal
+            // The new group, already appended last, moves down one swap at a time to just under
+            // the first entry ranked after it, so the entries above keep their order.
+            // Example with integer priorities: [A(2), B(3)] plus new C(1) gives [C, A, B]. Equal
             // priorities are ordered by priorityTag.
             int idxInDlgList = GetIdxFromDialogList(newGroup);
-            SwapDialog(dlgView, dlgList[idxInDlgList].view as AY_DialogView);
+            for (int i = dlgList.Count - 2; i >= idxInDlgList; i--)
+                SwapDialog(dlgView, dlgList[i].view as AY_DialogView);
 
             SetDisable();
             if (IsVaildEffectArgs(effectArgs))
@@ -2011,6 +2012,8 @@ namespace SYVORIX.UIFrame
 
             viewToRemove.onAnimComplete.RemoveListener(onMsgAnimComplete);
             msgViewList.Remove(viewToRemove);
+            // Back to its prefab's name, the key under which a closed view is cached and found.
+            (viewToRemove as AY_View).SetViewName(msgViewName.Substring(0, msgViewName.LastIndexOf('_')));
             CloseView(viewToRemove as AY_View);
 
             // Showing the next queued message only after the finished one is removed keeps
