@@ -212,6 +212,25 @@ namespace RalbeVex.Tests
         }
 
         [Fact]
+        public void AColorToElementTurnsTheColourOverItsTime()
+        {
+            GameObject title = new GameObject("Title");
+            Image image = title.AddComponent<Image>();
+            image.color = Color.white;
+            AY_ViewAnim anim = title.AddComponent<AY_ViewAnim>();
+            var colorTo = new AY_ViewAnim.AnimElement { type = "ColorTo", target = title, animParams = new[] { new AY_ViewAnim.AnimParam { name = "r", value = "0" }, new AY_ViewAnim.AnimParam { name = "time", value = "1" } } };
+            var enter = new AY_ViewAnim.TimelineEntity { name = "enter", duration = 1f, keyPoints = new[] { new AY_ViewAnim.AnimKeyPoint { animElements = new[] { colorTo } } } };
+            typeof(AY_ViewAnim).GetField("m_Timelines", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(anim, new[] { enter });
+
+            anim.Play("enter");
+            Assert.Equal(1f, image.color.r);
+            PlayerLoop.Seconds(0.5f);
+            Assert.InRange(image.color.r, 0.1f, 0.9f);
+            PlayerLoop.Seconds(1f);
+            Assert.Equal(0f, image.color.r);
+        }
+
+        [Fact]
         public void AMissingPrefabThrows()
         {
             AY_ViewManager manager = Scene.BuildViewRoot(Screen);

@@ -633,8 +633,8 @@ namespace SYVORIX.UIFrame
         }
 
         /// <summary>
-        /// Assigns the computed colour to the graphic right away, so ColorFrom's tween starts from
-        /// the target colour, and for ColorTo the colour jumps before the tween begins.
+        /// The graphic's colour with the given channels replaced; the graphic itself is left as
+        /// it is, so the tweens run between its colour and this one.
         /// </summary>
         private Color GetColorFromParams(AnimElement animElem, Graphic graphic)
         {
@@ -661,8 +661,6 @@ namespace SYVORIX.UIFrame
             {
                 re.a = AnimParam.AsFloat(aParam);
             }
-
-            graphic.color = re;
 
             return re;
         }
@@ -764,12 +762,12 @@ namespace SYVORIX.UIFrame
             else if (animElem.type == AnimType.ROTATE_TO)
             {
                 Vector3 target = GetVector3FromParams(animElem);
-                animTween = animElem.target.transform.DORotate(target, time);
+                animTween = animElem.target.transform.DOLocalRotate(target, time);
             }
             else if (animElem.type == AnimType.ROTATE_FROM)
             {
                 Vector3 target = GetVector3FromParams(animElem);
-                animTween = animElem.target.transform.DORotate(target, time).From();
+                animTween = animElem.target.transform.DOLocalRotate(target, time).From();
             }
             else if (animElem.type == AnimType.UGUI_FADE_TO)
             {
@@ -1146,10 +1144,9 @@ namespace SYVORIX.UIFrame
                             }
                             else if (eType.Contains("rotate") || eType.Contains("rotation"))
                             {
-                                // World eulerAngles are captured here, while rotation tweens and
-                                // Rotation elements act on local rotation, so the two differ once
-                                // a parent is rotated.
-                                element.value = element.target.transform.eulerAngles;
+                                // Local angles are captured, as rotation tweens and Rotation
+                                // elements act on local rotation.
+                                element.value = element.target.transform.localRotation.eulerAngles;
                             }
                         }
                     }
