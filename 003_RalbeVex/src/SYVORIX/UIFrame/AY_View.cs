@@ -251,7 +251,7 @@ namespace SYVORIX.UIFrame{
 					GameObject go = new GameObject ("SubViewContainer");
 					_subViewContainer = go.AddComponent<RectTransform> ();
 					_subViewContainer.SetParent (transform);
-					_subViewContainer.localScale = Vector2.one;
+					_subViewContainer.localScale = Vector3.one;
 					AY_ViewUtil.TransformFullParent (_subViewContainer);
 				}
 			}
