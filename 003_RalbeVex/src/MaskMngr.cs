@@ -45,6 +45,9 @@ public class MaskMngr : MonoBehaviour, IPointerClickHandler
 
     public TextMeshProUGUI unlockText;
 
+    // Counts the masks shown, so that a cancel's delayed clean-up leaves alone a mask shown after it.
+    private int shownCount;
+
     public void Init()
     {
         if(allMasked == null)
@@ -60,7 +63,10 @@ public class MaskMngr : MonoBehaviour, IPointerClickHandler
     public void DoMask(Transform targetParent, Action callBack ,params Transform[] targets)
     {
         CanvasGroup canvasGroup = this.gameObject.GetAddComponent<CanvasGroup>();
+        // A fade-out still running from a cancel stops, so it does not hide this mask.
+        canvasGroup.DOKill();
         canvasGroup.alpha = 1f;
+        shownCount++;
         this.gameObject.SetActive(true);
         // do fade
         image.DOFade(MASK_MAX_ALPHA, MASK_IN_TIME).OnComplete(()=>
@@ -103,8 +109,14 @@ public class MaskMngr : MonoBehaviour, IPointerClickHandler
         }
 
         // This waits the same 0.5 s as the fades, then deactivates the panels. The image alpha is
-        // reset to 0 so the next DoMask fades in from transparent.
+        // reset to 0 so the next DoMask fades in from transparent. A mask shown within the wait
+        // keeps its panels and image.
+        int cancelledCount = shownCount;
         GameUtils.WaitForSecondsDo(0.5f, () => {
+            if (cancelledCount != shownCount)
+            {
+                return;
+            }
             if (objectsShouldHideWhenCancel != null)
             {
                 // hide the objects
@@ -257,8 +269,7 @@ public class MaskMngr : MonoBehaviour, IPointerClickHandler
             unlockTutorial.gameObject.SetActive(true);
         };
         DoMask(targetParent, callBack, targets);
-        // The object raised here is universalTutorial, not unlockTutorial.
-        RaiseUpLayerAffair.RaiseUpTo(targetParent == null ? transform : targetParent, universalTutorial);
+        RaiseUpLayerAffair.RaiseUpTo(targetParent == null ? transform : targetParent, unlockTutorial);
 
         objectsShouldHideWhenCancel = new List<GameObject>();
         objectsShouldHideWhenCancel.Add(unlockTutorial.gameObject);
@@ -325,7 +336,7 @@ public class MaskMngr : MonoBehaviour, IPointerClickHandler
             bombDisabled.gameObject.SetActive(true);
         };
         DoMask(targetParent, callBack, targets);
-        RaiseUpLayerAffair.RaiseUpTo(targetParent == null ? transform : targetParent, universalTutorial);
+        RaiseUpLayerAffair.RaiseUpTo(targetParent == null ? transform : targetParent, bombDisabled);
 
         objectsShouldHideWhenCancel = new List<GameObject>();
         objectsShouldHideWhenCancel.Add(bombDisabled.gameObject);
@@ -364,7 +375,7 @@ public class MaskMngr : MonoBehaviour, IPointerClickHandler
             donutHint.gameObject.SetActive(true);
         };
         DoMask(targetParent, callBack, targets);
-        RaiseUpLayerAffair.RaiseUpTo(targetParent == null ? transform : targetParent, universalTutorial);
+        RaiseUpLayerAffair.RaiseUpTo(targetParent == null ? transform : targetParent, donutHint);
 
         objectsShouldHideWhenCancel = new List<GameObject>();
         objectsShouldHideWhenCancel.Add(donutHint.gameObject);

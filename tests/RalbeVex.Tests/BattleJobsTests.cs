@@ -163,10 +163,18 @@ namespace RalbeVex.Tests
 
             Press(battle, "Shuffle");
             PlayerLoop.Seconds(1f);
-            Assert.True(battle.myMask.unlockTutorial.gameObject.activeSelf);
+            Transform notice = battle.myMask.unlockTutorial;
+            Assert.True(notice.gameObject.activeSelf);
             Assert.Equal(board, Board(battle));
             Assert.Equal(1, AY_ItemMgr.GetItemCount("booster_shuffle"));
             Assert.Null(AY_ViewManager.main.GetDialog("BuyPropDialog"));
+
+            // A second tap closes the notice; another locked booster tapped at once shows its own.
+            battle.SendMessage("OnBtnShuffleClick");
+            battle.SendMessage("OnBtnUniversalClick");
+            PlayerLoop.Seconds(1f);
+            Assert.True(battle.myMask.gameObject.activeSelf);
+            Assert.True(notice.gameObject.activeSelf);
         }
 
         [Fact]
