@@ -189,10 +189,15 @@ public class AY_Toggle : Selectable, IPointerClickHandler, ISubmitHandler
     /// </summary>
     public void CommitState()
     {
-        // Shows either the on or the normal look and never touches the past look, so a visible
-        // past object stays on screen.
+        // Shows either the on or the normal look; the on look also hides the past look, while
+        // the normal look leaves a visible past object on screen.
         if (m_isOn)
         {
+            if (m_isPastState.gameObject != null)
+            {
+                m_isPastState.gameObject.SetActive(false);
+            }
+
             if (m_isOnState.gameObject != null)
             {
                 m_isOnState.gameObject.SetActive(true);

@@ -85,29 +85,37 @@ public class AY_ToggleGroup : MonoBehaviour
         }
         
         m_SelectedIndex = newIdx;
-        onValueChanged.Invoke(newIdx);
 
         // With past looks enabled, picking index 3 marks index 2 as past and raises onValueChanged
-        // a second time with 2.
+        // with 2 first, then with 3.
         if (newIdx > 0 && m_isShowPastState)
         {
             m_Toggles[newIdx - 1].isPast = true;
             onValueChanged.Invoke(newIdx - 1);
         }
+        onValueChanged.Invoke(newIdx);
     }
 
     void OnToggleClick(string name)
     {
         var idx = GetToggleIndex(name);
         // Clicking the toggle already selected clears the selection when cancel is allowed;
-        // otherwise nothing happens.
+        // otherwise the toggle stays on. In multi selection a click that turned another toggle
+        // off leaves it off and the selection as it is.
         if (idx != m_SelectedIndex)
         {
-            ChangedSelected(idx);
+            if (!m_allowMultiSelection || m_Toggles[idx].isOn)
+            {
+                ChangedSelected(idx);
+            }
         }
         else if (m_allowCancelSelection)
         {
             ChangedSelected(-1);
+        }
+        else
+        {
+            m_Toggles[idx].isOn = true;
         }
     }
 
