@@ -13,9 +13,9 @@ public class MainViewContainer : MonoBehaviour,IDragHandler,IBeginDragHandler,ID
 
     public void OnDrag(PointerEventData eventData)
     {
-        // Acts only when the first hovered object shares this object's name. An empty hovered list
-        // would throw here.
-        if (eventData.hovered[0].name == this.name)
+        // Acts only when the first hovered object shares this object's name; with nothing hovered
+        // it does nothing.
+        if (eventData.hovered.Count > 0 && eventData.hovered[0].name == this.name)
         {
             if (eventData.delta.x != 0f)
             {

@@ -98,8 +98,8 @@ public class MaskProgressBar : MonoBehaviour, IInitializePotentialDragHandler
                 if (leftTime > lastLeftTime)
                 {
                     // Time went back up (bar refilled), so alarms for the seconds below the new
-                    // value are cleared and can sound again.
-                    for (int i = 0; i < leftSecond; i++)
+                    // value are cleared and can sound again; a bar set up without alarms has none.
+                    for (int i = 0; alarmingSeconds != null && i < leftSecond; i++)
                         alarmingSeconds[i] = false;//重置设置该时间的报警
                 }
                 if (alarmingSeconds != null && leftSecond <= alarmingSeconds.Length)
@@ -200,8 +200,8 @@ public class MaskProgressBar : MonoBehaviour, IInitializePotentialDragHandler
         if (!inited)
             Init();
         displayProgressText.text = curNum + "/" + tagNum;
-        // A tagNum of 0 gives infinity or NaN here; SetProgress then clamps it to 0 to 1.
-        float targetValue = curNum / (float)tagNum;
+        // A tagNum of 0 gives infinity here, which SetProgress clamps to 1; 0/0 is taken as 0.
+        float targetValue = curNum == 0 ? 0 : curNum / (float)tagNum;
         if (targetValue > 0 && fixDistortion)
         {
             // Keeps a non-zero bar at least minMaskWidth pixels wide: with width 660, 66/660 =
