@@ -28,14 +28,16 @@ public abstract class AY_Localization
         return string.Format(str, dyncStrings);
     }
 
-    public static string GetViewText(string mainKey, string subKey, string def = null)
+    // def is an object, so that one string argument after the keys is formatted by the overload
+    // above; a default is passed by name, def: "...".
+    public static string GetViewText(string mainKey, string subKey, object def = null)
     {
         if (!init) InitLanguage();
-        string str = AY_Data.GetHierarchyString(language,def,new string[] { mainKey, subKey });
-        if (string.IsNullOrEmpty(str)) str = AY_Data.GetHierarchyString(language, def, new string[] { defaultKey, subKey });
+        string str = AY_Data.GetHierarchyString(language,def as string,new string[] { mainKey, subKey });
+        if (string.IsNullOrEmpty(str)) str = AY_Data.GetHierarchyString(language, def as string, new string[] { defaultKey, subKey });
         if (string.IsNullOrEmpty(str))
         {
-            if (def != null) return def;
+            if (def != null) return def as string;
             str = "Unknow{0}";
         }
         return str;
@@ -46,10 +48,11 @@ public abstract class AY_Localization
         string str = GetText(key);
         return string.Format(str, dyncStrings);
     }
-    public static string GetText(string key, string def = null)
+    // def is an object for the same reason as in GetViewText.
+    public static string GetText(string key, object def = null)
     {
         if (!init) InitLanguage();
-        string str = AY_Data.GetString(Language, key, def);
+        string str = AY_Data.GetString(Language, key, def as string);
         if (string.IsNullOrEmpty(str)) str = "Unknow{0}";
         return str;
     }
