@@ -85,11 +85,11 @@ public class ButtonEffect : MonoBehaviour, IPointerDownHandler, IPointerUpHandle
 	}
 	public void OnPointerUp(PointerEventData eventData)
     {
-        if (!IsInteractable())
+        if (!IsInteractable() && !isPress)
         {
             return;
         }
-		// If the button turns non-interactable between down and up, the pressed look stays.
+		// If the button turns non-interactable between down and up, the pressed look still goes.
 		if (m_Target != null &&isPress)
 		{
 			if (m_Type == ButtonEffectType.Scale)

@@ -12,6 +12,8 @@ public class CustomStencilImag : UIBehaviour, IMaterialModifier
 
 	public Image img;
 
+	private Material stencilMaterial;
+
 	public int StencilValue
 	{
 		get
@@ -46,6 +48,9 @@ public class CustomStencilImag : UIBehaviour, IMaterialModifier
 		// Every drawn pixel writes stencilValue into the stencil buffer (Always, Replace), with
 		// both masks at 255.
 		Material result = StencilMaterial.Add(baseMaterial, this.stencilValue, StencilOp.Replace, CompareFunction.Always, ColorWriteMask.All, 255, 255);
+		// The material of the previous rebuild is given back.
+		StencilMaterial.Remove(this.stencilMaterial);
+		this.stencilMaterial = result;
 		return result;
 	}
 }
