@@ -197,6 +197,7 @@ public class BombTutorial : BaseTutorialDialog
         }));
         s2s.AppendInterval(1.5f).Append(continue2.DOFade(1, 0.3f).OnStart(()=>
         {
+            continue2.gameObject.SetActive(true);
             continue2.transform.DOScale(1, 0.3f);
         }));
         

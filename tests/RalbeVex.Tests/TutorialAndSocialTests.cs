@@ -309,5 +309,26 @@ namespace RalbeVex.Tests
 
             Assert.True(magic == null);
         }
+
+        [Fact]
+        public void TheBombTutorialsSecondStepShowsItsContinueButtonWhichEndsIt()
+        {
+            HomeScreen home = Start();
+            Tutorial<WelcomeTutorial>(home).OnBtnContinueClick();
+            PlayerLoop.Seconds(1f);
+            BattleScreen battle = StartLevel(home, 3);
+            PlayerLoop.Seconds(6f);
+            BombTutorial bomb = Assert.IsType<BombTutorial>(battle.CurrentTutorial);
+            Swipe(battle, "STABLE");
+            PlayerLoop.Seconds(4f);
+            bomb.OnBtnContinueClick();
+            PlayerLoop.Seconds(5f);
+            Assert.Equal(2, bomb.currentProcessIndex);
+            Assert.True(bomb.continue2.gameObject.activeSelf);
+
+            bomb.OnBtnContinueClick();
+            PlayerLoop.Seconds(1f);
+            Assert.True(bomb == null);
+        }
     }
 }
