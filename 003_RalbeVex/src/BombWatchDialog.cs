@@ -27,9 +27,9 @@ public class BombWatchDialog : SYVORIX.UIFrame.AY_DialogView
 
     void OnBtnRefillClick()
     {
-        // The comparison is strict: with a price of 100 and a balance of 100, the shop opens
+        // A balance equal to the price buys; with fewer coins than the price, the shop opens
         // instead of buying.
-        if (itemConvert.coinCount < GoodsManager.coinCount)
+        if (itemConvert.coinCount <= GoodsManager.coinCount)
         {
             OnBtnCloseDialogClick();
             LogBuyItemGTA(itemConvert.item.itemType, itemConvert.item.itemCount);

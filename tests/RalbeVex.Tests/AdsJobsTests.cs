@@ -132,14 +132,14 @@ namespace RalbeVex.Tests
         }
 
         [Fact]
-        public void ABombForAVideoIsTakenOnceForTheLevelAndABombForCoinsNeedsMoreThanItsPrice()
+        public void ABombForAVideoIsTakenOnceForTheLevelAndABombForCoinsNeedsItsPrice()
         {
-            HomeScreen home = StartAt(7, 300);
+            HomeScreen home = StartAt(7, 299);
             LevelPlayDialog play = Assert.IsType<LevelPlayDialog>(Press(home, "Play", "LevelPlayDialog"));
             BombWatchDialog offer = Assert.IsType<BombWatchDialog>(Press(play, "Bomb", "BombWatchDialog"));
 
             Press(offer, "Refill", "ShopDialog");
-            Assert.Equal(300, GoodsManager.coinCount);
+            Assert.Equal(299, GoodsManager.coinCount);
             Press(Dialog("ShopDialog"), "CloseDialog");
 
             // A second press while the video plays finds none ready and gives nothing more.
@@ -154,6 +154,18 @@ namespace RalbeVex.Tests
             BattleScreen battle = Battle(home);
             Assert.Equal("1", battle.cherryBombText.text);
             Assert.Equal(0, AY_ItemMgr.GetItemCount("item_bomb_by_watch"));
+        }
+
+        [Fact]
+        public void ABombForCoinsIsBoughtWithExactlyItsPrice()
+        {
+            HomeScreen home = StartAt(7, 300);
+            LevelPlayDialog play = Assert.IsType<LevelPlayDialog>(Press(home, "Play", "LevelPlayDialog"));
+            Press(Press(play, "Bomb", "BombWatchDialog"), "Refill");
+
+            Assert.Null(Dialog("ShopDialog"));
+            Assert.Equal(0, GoodsManager.coinCount);
+            Assert.Equal("GOT_BY_PURCHASE", ActiveChild(play.btnBomb));
         }
 
         [Fact]
