@@ -92,9 +92,10 @@ public class DailyItem : MonoBehaviour
 	{
 		switch (dailyState)
 		{
+			case DailyState.Past:
 			case DailyState.Fullfil:
 				SetTextMaterial(1);
-				// Expects bgs to hold at least 3 sprites: 0 future, 1 now, 2 fulfilled.
+				// Expects bgs to hold at least 3 sprites: 0 future, 1 now, 2 claimed (past or fulfilled).
 				bgImg.sprite = bgs[2];
 				if (arrowImg != null)
 				{

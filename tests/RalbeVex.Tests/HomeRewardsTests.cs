@@ -129,6 +129,9 @@ namespace RalbeVex.Tests
             StartAt(3, signedYesterday);
 
             Assert.NotNull(Dialog("ClaimDailyRewardDialog"));
+            // Yesterday's day shows as claimed.
+            DailyItem past = Dialog("DailyRewardDialog").GetComponentsInChildren<DailyItem>()[0];
+            Assert.Same(past.bgs[2], past.bgImg.sprite);
             Assert.Equal(1, AY_ItemMgr.GetItemCount("booster_shuffle"));
             Assert.Equal(0, GoodsManager.coinCount);
             Assert.Equal(2, AY_Data.GetInt("apprecorder", "SIGN_DAYS", 0));
