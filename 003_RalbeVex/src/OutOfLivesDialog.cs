@@ -147,7 +147,10 @@ public class OutOfLivesDialog : AY_DialogView {
             AdsManager.ResetRewardTimerL();
             closeDetail = 3;
             HPMgr.IncreaseItem ("item_heart", 1, 110);
-            viewManager.CloseDialog(viewName, GetEffectParam(ConstDefineGM2.ScreenName_HomeScreen, viewName, DIALOG_CLOSE));
+            if(fromWhere == "level_outside")
+                viewManager.CloseDialog(viewName, GetEffectParam(ConstDefineGM2.ScreenName_HomeScreen, viewName, DIALOG_CLOSE));
+            else
+                NormalClose();
 
         }
     }   
