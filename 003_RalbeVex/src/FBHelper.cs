@@ -159,7 +159,8 @@ public class FBHelper
             {
                 LoadingHud instance = AY_ViewManager.loadingInstance as LoadingHud;
 
-                instance.onCanceledDo.RemoveAllListeners();
+                if (instance != null)
+                    instance.onCanceledDo.RemoveAllListeners();
 
                 if (FB.IsLoggedIn && instance != null && !instance.IsCancelled())
                 {
@@ -172,7 +173,7 @@ public class FBHelper
 
             };
 
-            FacebookUtils.LogIn(finallyLogin, "logTag");
+            FacebookUtils.LogIn(finallyLogin, tag);
         }
     }
     #endregion
