@@ -125,7 +125,8 @@ public class GameCheat {
 
         //减少体力
         if (code.StartsWith("reducehp,")) {
-            int count = int.Parse(code.Replace("reducehp,", string.Empty));
+            int count;
+            result = int.TryParse(code.Replace("reducehp,", string.Empty), out count);
             count = count >= HPMgr.GetItemHeartCount() ? HPMgr.GetItemHeartCount() : count;
             HPMgr.ConsumeHP(count);
         }
@@ -141,7 +142,9 @@ public class GameCheat {
             string[] contents = code.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
             Dictionary<int, float> intResult = new Dictionary<int, float>();
             for (int i = 0; i < contents.Length; i++) {
-                intResult.Add(i, float.Parse(contents[i]));
+                float value;
+                if (float.TryParse(contents[i], out value))
+                    intResult.Add(i, value);
             }
             var sortResult = intResult.OrderBy(p => p.Value).ThenByDescending(p => p.Key);
             var it = sortResult.GetEnumerator();
@@ -157,7 +160,9 @@ public class GameCheat {
             string[] contents = code.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
             Dictionary<int, float> dic = new Dictionary<int, float>();
             for (int i = 0; i < contents.Length; i++) {
-                dic.Add(i, float.Parse(contents[i]));
+                float value;
+                float.TryParse(contents[i], out value);
+                dic.Add(i, value);
             }
             var result1 = dic.Where(c => c.Value == dic[0]);
             var it1 = result1.GetEnumerator();
@@ -198,7 +203,7 @@ public class GameCheat {
             {
                 AY_Utils.OpenAlertDialog("此命令只在游戏界面有效:", string.Empty);
             }
-            result = false;
+            result = bs != null;
         }
         if (code == "resetfb") {
             result = ResetFbData();
