@@ -996,6 +996,7 @@ public class HomeScreen : AY_ScreenView
         if (HPMgr.GetItemHeartCount() <= 0)
         {
             viewManager.PopupDialog("OutOfLivesDialog", GetEffectParam("OutOfLivesDialog", viewName, DIALOG_OPEN), null);
+            return;
         }
         // Stops the repeating daily-reward check before leaving for a level.
         CancelInvoke("CheckDailyRewardDlg");
