@@ -150,6 +150,7 @@ public class LevelPlayDialog : AY_DialogView {
         selectedBombCount = 1;
 
         UpdateBombCount();
+        SetBtnState(minusBtn, true, btnSpList[2]);
     }
 
     void OnBtnMinusClick() {
@@ -165,8 +166,8 @@ public class LevelPlayDialog : AY_DialogView {
     }
 
     /// <summary>
-    /// Sprite indexes: 0 is plus enabled, 1 is plus disabled, 3 is minus disabled. The count is
-    /// capped at 3 by disabling plus.
+    /// Sprite indexes: 0 is plus enabled, 1 is plus disabled, 2 is minus enabled, 3 is minus
+    /// disabled. The count is capped at 3 by disabling plus.
     /// </summary>
     void SetChangeBombBtnState() {
         if(this.selectedBombCount == 0) {
