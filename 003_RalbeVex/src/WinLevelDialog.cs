@@ -93,7 +93,7 @@ public class WinLevelDialog : AY_DialogView
         {
             // Unity's == null is true for a destroyed object, so nothing runs if the dialog closed
             // during the delay.
-            if (gameObject != null)
+            if (this != null)
             {
                 AdsManager.ShowInterstitialAds(AdsTag.levelComplete);
                 fireWorks.SetActive(true);
