@@ -3052,7 +3052,7 @@ public class BattleScreen : AY_ScreenView
         int globalOffset = PlayerArchiveDataMngr.Instance.GetCommonDataAsInt(ArvhiveCommonProps.eGlobalDifftOffset);
         // Winning a hard level on the first or second try raises the global offset by one, capped
         // at 10. Later new levels then start harder.
-        if (levelInfo.tryTimesTag >= PersistentConfigData.HardLevelLeastTryTimes && tryTime < 2)
+        if (levelInfo.tryTimesTag >= PersistentConfigData.HardLevelLeastTryTimes && tryTime <= 2)
         {
             PlayerArchiveDataMngr.Instance.SetCommonData(ArvhiveCommonProps.eGlobalDifftOffset.ToString(),(globalOffset + 1 >= 10 ? 10 : globalOffset + 1).ToString());
         }
