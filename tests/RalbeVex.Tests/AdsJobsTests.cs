@@ -29,18 +29,6 @@ namespace RalbeVex.Tests
             return home;
         }
 
-        private static AY_DialogView Dialog(string name)
-        {
-            return AY_ViewManager.main.GetDialog(name);
-        }
-
-        private static AY_DialogView Press(AY_View view, string button, string opens = null)
-        {
-            view.SendMessage("OnBtn" + button + "Click");
-            PlayerLoop.Seconds(1.5f);
-            return opens == null ? null : Assert.IsAssignableFrom<AY_DialogView>(Dialog(opens));
-        }
-
         private static BattleScreen Battle(HomeScreen home)
         {
             LevelPlayDialog play = Assert.IsType<LevelPlayDialog>(Press(home, "Play", "LevelPlayDialog"));

@@ -17,13 +17,6 @@ namespace RalbeVex.Tests
         {
         }
 
-        private static AY_DialogView Press(AY_View view, string button, string opens = null)
-        {
-            view.SendMessage("OnBtn" + button + "Click");
-            PlayerLoop.Seconds(1.5f);
-            return opens == null ? null : Assert.IsAssignableFrom<AY_DialogView>(AY_ViewManager.main.GetDialog(opens));
-        }
-
         // Home's Play, then LevelPlayDialog's Play (with one bomb chosen if asked), up to the end of
         // the level's intro.
         private static BattleScreen Play(HomeScreen home, bool withBomb = false)

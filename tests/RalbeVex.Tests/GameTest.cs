@@ -43,6 +43,20 @@ namespace RalbeVex.Tests
             }
         }
 
+        // The dialog of that name, if one is open.
+        protected static AY_DialogView Dialog(string name)
+        {
+            return AY_ViewManager.main.GetDialog(name);
+        }
+
+        // A press of the view's button, as its own buttons route it; opens names the dialog it must open.
+        protected static AY_DialogView Press(AY_View view, string button, string opens = null)
+        {
+            view.SendMessage("OnBtn" + button + "Click");
+            PlayerLoop.Seconds(1.5f);
+            return opens == null ? null : Assert.IsAssignableFrom<AY_DialogView>(Dialog(opens));
+        }
+
         // A new run of the program: no objects, and every static of the game as the runtime first
         // made it.
         protected static void Restart()

@@ -25,13 +25,6 @@ namespace RalbeVex.Tests
             PlayerLoop.Seconds(12f);
         }
 
-        private static AY_DialogView Press(AY_View view, string button, string opens = null)
-        {
-            view.SendMessage("OnBtn" + button + "Click");
-            PlayerLoop.Seconds(1.5f);
-            return opens == null ? null : Assert.IsAssignableFrom<AY_DialogView>(AY_ViewManager.main.GetDialog(opens));
-        }
-
         [Fact]
         public void TheCastleMapShowsEveryChapterScrolledToTheCurrentOneWithItsLocks()
         {

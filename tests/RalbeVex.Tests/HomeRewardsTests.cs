@@ -16,18 +16,6 @@ namespace RalbeVex.Tests
         {
         }
 
-        private static AY_DialogView Press(AY_View view, string button, string opens = null)
-        {
-            view.SendMessage("OnBtn" + button + "Click");
-            PlayerLoop.Seconds(1.5f);
-            return opens == null ? null : Assert.IsAssignableFrom<AY_DialogView>(AY_ViewManager.main.GetDialog(opens));
-        }
-
-        private static AY_DialogView Dialog(string name)
-        {
-            return AY_ViewManager.main.GetDialog(name);
-        }
-
         [Fact]
         public void WithNoLivesPlayOffersTheRefillWhichCoinsPayAndTheDialogCloses()
         {

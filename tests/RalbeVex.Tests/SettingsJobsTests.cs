@@ -33,13 +33,6 @@ namespace RalbeVex.Tests
             base.Dispose();
         }
 
-        private static AY_DialogView Press(AY_View view, string button, string opens = null)
-        {
-            view.SendMessage("OnBtn" + button + "Click");
-            PlayerLoop.Seconds(1.5f);
-            return opens == null ? null : Assert.IsAssignableFrom<AY_DialogView>(AY_ViewManager.main.GetDialog(opens));
-        }
-
         private static void Click(Component target)
         {
             ExecuteEvents.Execute(target.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);

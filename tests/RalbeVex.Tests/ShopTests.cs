@@ -47,19 +47,6 @@ namespace RalbeVex.Tests
             base.Dispose();
         }
 
-        private static AY_DialogView Dialog(string name)
-        {
-            return AY_ViewManager.main.GetDialog(name);
-        }
-
-        // A press of the view's button, as its own buttons route it.
-        private static AY_DialogView Press(AY_View view, string button, string opens = null)
-        {
-            view.SendMessage("OnBtn" + button + "Click");
-            PlayerLoop.Seconds(1.5f);
-            return opens == null ? null : Assert.IsAssignableFrom<AY_DialogView>(Dialog(opens));
-        }
-
         private static string Text(Component view, string name)
         {
             return view.GetComponentsInChildren<Component>().Where(c => c.name == name && (c is Text || c is TMPro.TMP_Text))

@@ -29,13 +29,6 @@ namespace RalbeVex.Tests
             base.Dispose();
         }
 
-        private static AY_DialogView Press(AY_View view, string button, string opens = null)
-        {
-            view.SendMessage("OnBtn" + button + "Click");
-            PlayerLoop.Seconds(1.5f);
-            return opens == null ? null : Assert.IsAssignableFrom<AY_DialogView>(AY_ViewManager.main.GetDialog(opens));
-        }
-
         private static T Tutorial<T>(AY_View view) where T : BaseTutorialDialog
         {
             return view.GetComponentsInChildren<T>().SingleOrDefault();
