@@ -9,7 +9,7 @@ using Xunit;
 
 namespace RalbeVex.Tests
 {
-    // J4 slot machine, J7 reward video hint, the bomb for a video, J25
+    // Slot machine, reward video hint, the bomb for a video,
     // interstitials: from the home screen the host builds, with the ad network stand-in.
     public class AdsJobsTests : GameTest
     {

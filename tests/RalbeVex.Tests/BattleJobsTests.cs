@@ -8,7 +8,7 @@ using Xunit;
 
 namespace RalbeVex.Tests
 {
-    // J6 boosters, J8 out of moves, J10 quitting a level: in a level started from the home screen
+    // Boosters, out of moves, quitting a level: in a level started from the home screen
     // the host builds, by a player who has reached a given level.
     public class BattleJobsTests : GameTest
     {

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace RalbeVex.Tests
 {
-    // J17 castle map and collection, J18 mail, J31 the end of the game: from the home screen the
+    // Castle map and collection, mail, the end of the game: from the home screen the
     // host builds, for a player who has reached a given level.
     public class HomeJobsTests : GameTest
     {

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace RalbeVex.Tests
 {
-    // J12 lives, J15 daily reward, J16 level and star chests, J19 booster-unlock reward: from the
+    // Lives, daily reward, level and star chests, booster-unlock reward: from the
     // home screen the host builds, for a player who saved the given state.
     public class HomeRewardsTests : GameTest
     {

@@ -12,7 +12,7 @@ using Xunit;
 
 namespace RalbeVex.Tests
 {
-    // J2/J3 start a level, J5 play it, J9 win it: from the home screen the host builds, with the
+    // Start a level, play it, win it: from the home screen the host builds, with the
     // finger put on the board's letters as the host does.
     public class PlayTests : GameTest
     {

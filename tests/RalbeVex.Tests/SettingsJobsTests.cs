@@ -14,8 +14,8 @@ using Xunit;
 
 namespace RalbeVex.Tests
 {
-    // J11/J21 settings and the in-level menu, J20 rating and the questionnaire, J24 notifications
-    // and J27 quitting: from the home screen the host builds, for a player at a given level.
+    // Settings and the in-level menu, rating and the questionnaire, notifications
+    // and quitting: from the home screen the host builds, for a player at a given level.
     public class SettingsJobsTests : GameTest
     {
         private readonly StringWriter log = new StringWriter();

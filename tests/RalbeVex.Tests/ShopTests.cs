@@ -13,7 +13,7 @@ using Xunit;
 
 namespace RalbeVex.Tests
 {
-    // J13 shop, J30 purchases left undelivered, J14 starter pack: from the home screen the host
+    // Shop, purchases left undelivered, starter pack: from the home screen the host
     // builds, with the billing stand-in and a store key each test makes and sets itself.
     public class ShopTests : GameTest
     {

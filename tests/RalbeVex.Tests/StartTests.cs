@@ -10,7 +10,7 @@ using Xunit;
 
 namespace RalbeVex.Tests
 {
-    // J1: the scene the host builds starts GameApp's chain and opens the home screen.
+    // The scene the host builds starts GameApp's chain and opens the home screen.
     public class StartTests : GameTest
     {
         public StartTests()

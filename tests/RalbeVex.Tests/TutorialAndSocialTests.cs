@@ -11,7 +11,7 @@ using Xunit;
 
 namespace RalbeVex.Tests
 {
-    // J22 Facebook connect and sync, J23 cheats, J26 tutorials.
+    // Facebook connect and sync, cheats, tutorials.
     public class TutorialAndSocialTests : GameTest
     {
         private const string FbUser = "100000000000001";
@@ -53,7 +53,7 @@ namespace RalbeVex.Tests
             return Press(setting, "FBConnect", "FBConnectDialog");
         }
 
-        // --- J22 Facebook ---
+        // --- Facebook ---
 
         [Fact]
         public void ConnectingFacebookSyncsProgressBothWaysAndEndsInSuccess()
@@ -114,7 +114,7 @@ namespace RalbeVex.Tests
             Assert.Null(AY_ViewManager.main.GetDialog("FBSuccessDialog"));
         }
 
-        // --- J23 cheats ---
+        // --- cheats ---
 
         private static CheatDialog OpenCheats(HomeScreen home)
         {
@@ -185,7 +185,7 @@ namespace RalbeVex.Tests
             Assert.IsType<BattleScreen>(AY_ViewManager.main.GetCurrScreen());
         }
 
-        // --- J26 tutorials ---
+        // --- tutorials ---
 
         [Fact]
         public void HomeTutorialsStartAtTheirLevelGuideTheirStepAndAreNotShownAgain()
