@@ -945,7 +945,7 @@ public class BattleScreen : AY_ScreenView
 
     private void ShowPeriodMissionObjects(Mission ms)
     {
-        bool wokeFortd = false;
+        bool stageShown = false;
         for (int i = 0; i < twoDepthMissionObjects.Count; i++)
         {
             if (twoDepthMissionObjects[i].gameObject.name == player.currentParentCollection)
@@ -953,10 +953,10 @@ public class BattleScreen : AY_ScreenView
                 twoDepthMissionObjects[i].gameObject.SetActive(true);
                 AudioHelper.PlaySound(viewName + "/" + OtherSound.castle_build, string.Empty);
                 PlaySmoke(twoDepthMissionObjects[i].parent,player.currentParentCollection);
-                wokeFortd = true;
+                stageShown = true;
             }
         }
-        if (wokeFortd)
+        if (stageShown)
         {
             PlayBuildAnim();
         }
@@ -1541,9 +1541,9 @@ public class BattleScreen : AY_ScreenView
         // those letters, sorted.
         if (exceptionLetters.Count == 6)
         {
-            char[] nums =exceptionLetters.ToArray();
-            Array.Sort(nums);
-            levelInfo.Letter = nums;
+            char[] letters =exceptionLetters.ToArray();
+            Array.Sort(letters);
+            levelInfo.Letter = letters;
         }
         PushInQueue(levelInfo.Queue);
         // isStarted is reset first so DoStartDo runs its start logic again on reused cells.
@@ -1965,9 +1965,9 @@ public class BattleScreen : AY_ScreenView
         }
         // The stored letter set is the leftovers plus the new letters, sorted. Example: leftovers
         // "ET" and new "ARS" give AERST.
-        char[] nums = (sortedLetter2 + targetQueue).ToCharArray();
-        Array.Sort(nums);
-        levelInfo.Letter = nums;
+        char[] letters = (sortedLetter2 + targetQueue).ToCharArray();
+        Array.Sort(letters);
+        levelInfo.Letter = letters;
         // Pushes levelInfo.Queue after Letter has been set, so the queue records the box as that
         // property now reports it.
         PushInQueue(levelInfo.Queue);
@@ -1986,12 +1986,12 @@ public class BattleScreen : AY_ScreenView
     {
         string ss = sortedLeft.Replace("*", string.Empty);
         string targetQueue2 = WordsLibManager.Instance.GetLegalWordBoxLeftLetters(ss, null, BoxQueue);
-        char[] nums = (ss + targetQueue2).ToCharArray();
-        Array.Sort(nums);
+        char[] letters = (ss + targetQueue2).ToCharArray();
+        Array.Sort(letters);
         string finalTrg = string.Empty;
-        for (int k = 0; k < nums.Length; k++)
+        for (int k = 0; k < letters.Length; k++)
         {
-            finalTrg += nums[k];
+            finalTrg += letters[k];
         }
         PlayerArchiveDataMngr.Instance.AddLevelData(levelInfo.levelID.ToString(), ArvhiveLevelProps.WordRandomMakeup.ToString(), 1);
         return finalTrg;
@@ -2675,9 +2675,9 @@ public class BattleScreen : AY_ScreenView
         }
         // usedCollectedPos must hold id here; it is indexed without a check.
         Animation[] anims = usedCollectedPos[id].transform.parent.GetComponentsInChildren<Animation>();
-        for (int araym = 0; araym < anims.Length; araym++)
+        for (int i = 0; i < anims.Length; i++)
         {
-            anims[araym].CrossFade(AnimType.Ani_Candy_wait.ToString());
+            anims[i].CrossFade(AnimType.Ani_Candy_wait.ToString());
         }
         ParticlesMngr.instance.PlayParticleAt(usedCollectedPos[id].transform.parent.position, ParticleType.fx_collection_hit_02, 1f);
         if (player.mostUrgentMission != null)
@@ -3536,11 +3536,11 @@ public class BattleScreen : AY_ScreenView
             currentSelectionAffair = null;
             int num = int.Parse(goldenText.text);
             // The label count does not go below 0.
-            int edNum = num - 1 <= 0 ? 0 : num - 1;
-            LogUseItemGTA("booster_wand", 1, edNum);
-            goldenText.text = edNum.ToString();
+            int leftNum = num - 1 <= 0 ? 0 : num - 1;
+            LogUseItemGTA("booster_wand", 1, leftNum);
+            goldenText.text = leftNum.ToString();
             ClearSwiped();
-            if (edNum <= 0)
+            if (leftNum <= 0)
             {
                 SetButtonState(golden, ButtonState.disabled);
             }
@@ -3559,11 +3559,11 @@ public class BattleScreen : AY_ScreenView
         {
             currentSelectionAffair = null;
             int num = int.Parse(goldenText.text);
-            int edNum = num - 1 <= 0 ? 0 : num - 1;
-            LogUseItemGTA("booster_wand", 1, edNum);
-            goldenText.text = edNum.ToString();
+            int leftNum = num - 1 <= 0 ? 0 : num - 1;
+            LogUseItemGTA("booster_wand", 1, leftNum);
+            goldenText.text = leftNum.ToString();
             ClearSwiped();
-            if (edNum <= 0)
+            if (leftNum <= 0)
             {
                 SetButtonState(golden, ButtonState.disabled);
             }
@@ -4043,8 +4043,8 @@ public class BattleScreen : AY_ScreenView
                 else
                 {
                     int result = UnityEngine.Random.Range(1, 101);
-                    float a = PersistentConfigData.GetCandyTwoNumPossibility(levelInfo.difficulty, allTargets.Count == 1 ? 1 : i);
-                    if (result <= a)
+                    float chance = PersistentConfigData.GetCandyTwoNumPossibility(levelInfo.difficulty, allTargets.Count == 1 ? 1 : i);
+                    if (result <= chance)
                     {
                         candyQueue.Add(allTargets[i]);
                         if (!existNums.ContainsKey(candy))
@@ -4067,8 +4067,8 @@ public class BattleScreen : AY_ScreenView
                 existNums.Add(candy, 1);
                 currentNum--;
                 int result = UnityEngine.Random.Range(1, 101);
-                float a = PersistentConfigData.GetCandyTwoNumPossibility(levelInfo.difficulty, allTargets.Count == 1 ? 1 : i);
-                if (result <= a)
+                float chance = PersistentConfigData.GetCandyTwoNumPossibility(levelInfo.difficulty, allTargets.Count == 1 ? 1 : i);
+                if (result <= chance)
                 {
                     candyQueue.Add(allTargets[i]);
                     existNums[candy]++;
@@ -4128,8 +4128,8 @@ public class BattleScreen : AY_ScreenView
 
     private BaseTutorialDialog AddTutorial(string tutorialPrefabName)
     {
-        GameObject layers = Resources.Load<GameObject>("Prefabs/Tutorials/" + tutorialPrefabName);
-        GameObject go = Instantiate(layers);
+        GameObject prefab = Resources.Load<GameObject>("Prefabs/Tutorials/" + tutorialPrefabName);
+        GameObject go = Instantiate(prefab);
         go.name = go.name.Replace("(Clone)", string.Empty);
         RectTransform ltf = go.GetComponent<RectTransform>();
         ltf.SetParent(tutorialLayer, false);
