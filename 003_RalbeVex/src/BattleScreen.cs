@@ -124,7 +124,7 @@ public class BattleScreen : AY_ScreenView
         }
         SendMsg("RalbeVexSettings Debug:" + SelbeRix.Utils.BuildSettings.IsDebug);
         myMask.Init();
-        ((UnityEngine.Object) myMask).name = base.viewName;
+        myMask.name = base.viewName;
         cellLayout.IndexCellBox();
         RegisterCellBoxEvent();
     }
@@ -1481,9 +1481,8 @@ public class BattleScreen : AY_ScreenView
                 // in a non-empty pool. An empty pool straight after a rebuild gives index 0, and
                 // that read fails.
                 int index = UnityEngine.Random.Range(0, lastContext.candiesToMakeUp.Count);
-                int deleteIndex = index;
-                cellLayout.cellButtons[pos].SetCollection(lastContext.candiesToMakeUp[deleteIndex]);
-                lastContext.candiesToMakeUp.RemoveAt(deleteIndex);
+                cellLayout.cellButtons[pos].SetCollection(lastContext.candiesToMakeUp[index]);
+                lastContext.candiesToMakeUp.RemoveAt(index);
             }
             else
             {
@@ -2091,8 +2090,7 @@ public class BattleScreen : AY_ScreenView
             SendMsg("没找到词库！随机补词");
             // Every '*' is stripped inside GetLegalWordBoxByRandomFill as well.
             string ss = sortedLeft.Replace("*", string.Empty);
-            string trens = GetLegalWordBoxByRandomFill(sortedLeft);
-            return trens;
+            return GetLegalWordBoxByRandomFill(sortedLeft);
         }
     }
 
