@@ -148,21 +148,21 @@ public class BezierPath
         int curveIndex = 0;
         // One sample per dist along the path: a length of 95 with a dist of 10 gives 9 points, at
         // 0, 10, …, 80.
-        int posCountPerMeter = Mathf.FloorToInt(m_Length / dist);
+        int pointCount = Mathf.FloorToInt(m_Length / dist);
         float totalDist = 0;
         // Update must already have built at least one curve, and trackPoints needs one list per
         // curve.
-        float encodeDist = m_Curves[0].length;
-        for (int i = 0; i < posCountPerMeter; i++)
+        float curveEndDist = m_Curves[0].length;
+        for (int i = 0; i < pointCount; i++)
         {
             float validDist = dist * i;
             // The curve index advances past every curve the sample's distance has gone beyond, so a
             // curve shorter than dist may get no sample.
-            while (validDist >= encodeDist)
+            while (validDist >= curveEndDist)
             {
                 totalDist += m_Curves[curveIndex].length;
                 curveIndex++;
-                encodeDist += m_Curves[curveIndex].length;
+                curveEndDist += m_Curves[curveIndex].length;
             }
             float curveT = 0;
             if (equidist)

@@ -402,8 +402,8 @@ public class BezierPathGraphic : MonoBehaviour
     /// </summary>
     float angle_360(Vector3 from_, Vector3 to_)
     {
-        Vector3 v3 = Vector3.Cross(from_, to_);
-        if (v3.z > 0)
+        Vector3 cross = Vector3.Cross(from_, to_);
+        if (cross.z > 0)
             return Vector3.Angle(from_, to_);
         else
             return 360 - Vector3.Angle(from_, to_);
@@ -465,7 +465,7 @@ public class BezierPathGraphic : MonoBehaviour
                 }
                 // Flattened to z=0 so the line stays in the canvas plane.
                 smoothed[i].z = 0;
-                m_MeshLine.SetPosition(i, (Vector3)smoothed[i]);
+                m_MeshLine.SetPosition(i, smoothed[i]);
             }
             m_MeshLine.startWidth = lineWidth;
             m_MeshLine.endWidth = lineWidth;
