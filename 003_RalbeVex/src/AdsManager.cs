@@ -126,7 +126,7 @@ public class AdsManager : MonoBehaviour
 		}
 
 		if (canShow) {
-			Action<InterstitialStatus> c1
+			Action<InterstitialStatus> onStatus
 			= (state) =>{
 				if (callBack != null) {
 					callBack (state);
@@ -140,7 +140,7 @@ public class AdsManager : MonoBehaviour
 					data.SetString ("next_allow_insert_time", DateTime.Now.AddSeconds (RalbeVex.Public.AY_Data.GetInt("appparams", "ad_insert_interval")).ToString ());
 				} 
 			};
-			AdsService.ShowInterstitial (adsTag.ToString (), c1);
+			AdsService.ShowInterstitial (adsTag.ToString (), onStatus);
 		}
 	}
 	#endregion

@@ -24,16 +24,16 @@ public class BoardItemView : AY_GridItemViewBase, ILayoutElement,ILayoutIgnorer 
     public override Vector2 MeasureSize(GridItem item)
     {
         index++;
-        int indexP = 0;
+        int height = 0;
         if (index > 3)
         {
-            indexP = 100;
+            height = 100;
         }
         else
         {
-            indexP = 300;
+            height = 300;
         }
-        return new Vector2(960, indexP);
+        return new Vector2(960, height);
     }
     protected override void OnCommitData(GridItem item)
     {       

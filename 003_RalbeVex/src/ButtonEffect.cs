@@ -66,10 +66,10 @@ public class ButtonEffect : MonoBehaviour, IPointerDownHandler, IPointerUpHandle
 				}
 				for (int i = 0; i < m_Target.transform.childCount; i++)
 				{
-					Transform ttrans = m_Target.transform.GetChild(i);
+					Transform child = m_Target.transform.GetChild(i);
 					// Children move down on press and the same distance up on release; release
 					// only runs when isPress is set, so each press is offset once.
-					ttrans.localPosition = new Vector2(ttrans.localPosition.x, ttrans.localPosition.y-m_moveDistance);
+					child.localPosition = new Vector2(child.localPosition.x, child.localPosition.y-m_moveDistance);
 				}
 			}
 			else if (m_Type==ButtonEffectType.ChangeColor)
@@ -105,8 +105,8 @@ public class ButtonEffect : MonoBehaviour, IPointerDownHandler, IPointerUpHandle
 				}
 				for (int i = 0; i < m_Target.transform.childCount; i++)
 				{
-					Transform ttrans = m_Target.transform.GetChild(i);
-					ttrans.localPosition = new Vector2(ttrans.localPosition.x, ttrans.localPosition.y+ m_moveDistance);
+					Transform child = m_Target.transform.GetChild(i);
+					child.localPosition = new Vector2(child.localPosition.x, child.localPosition.y+ m_moveDistance);
 				}
 			}
 			else if (m_Type == ButtonEffectType.ChangeColor)
