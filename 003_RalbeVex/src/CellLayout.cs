@@ -105,26 +105,26 @@ public class CellLayout : MonoBehaviour
         int columnCount = 2 * halfLenth + 1;
         // y相对于中心点的位置
         float posY = (columnCount - 1) / 2 * spacingY;
-        int columFisrt = 0;
+        int column = 0;
         Dictionary<string, Vector2> dicRelativePos = new Dictionary<string, Vector2>();
         for (int i = -halfLenth; i <= halfLenth; i++)
         {
-            columFisrt++;
+            column++;
             // 当前列的分叉数
-            int align = 0;
-            int couli = columnCount - Mathf.Abs(i);
+            int indexInColumn = 0;
+            int cellsInColumn = columnCount - Mathf.Abs(i);
             // Each step away from the centre column lowers that column's top by half a spacing,
             // which staggers the columns into a hexagon.
             float currentY = posY - Mathf.Abs(i) / 2f * spacingY;
-            for (int j = 1; j <= couli; j++)
+            for (int j = 1; j <= cellsInColumn; j++)
             {
-                align++;
+                indexInColumn++;
                 float currentX = spacingX * i;
                 // 起始位置下面进行递增
                 float currentY2 = currentY - (j - 1) * spacingY;
                 // Column numbers and in-column indices both start at 1, so the top cell of the
                 // leftmost column is "1|1".
-                dicRelativePos.Add(string.Format(POS_FORMAT, columFisrt.ToString(), align.ToString()), new Vector2(currentX, currentY2) + centerPoint.anchoredPosition);
+                dicRelativePos.Add(string.Format(POS_FORMAT, column.ToString(), indexInColumn.ToString()), new Vector2(currentX, currentY2) + centerPoint.anchoredPosition);
             }
         }
         return dicRelativePos;
@@ -135,44 +135,44 @@ public class CellLayout : MonoBehaviour
         // Expects a "column|index" string; a malformed string throws in int.Parse, and the result
         // may name a cell that does not exist.
         string[] s = currentPos.Split(new char[] { '|' }, System.StringSplitOptions.RemoveEmptyEntries);
-        int rowNum = int.Parse(s[0]);
-        int colNum = int.Parse(s[1]);
+        int column = int.Parse(s[0]);
+        int indexInColumn = int.Parse(s[1]);
         int centre = halfLenth + 1;
         switch (direction)
         {
             case MoveDirection.eUp:     // 向上
-                colNum -= 1;
+                indexInColumn -= 1;
                break;
             case MoveDirection.eDown:   // 向下
-                colNum += 1;
+                indexInColumn += 1;
                 break;
             // Left and right neighbours shift the in-column index because of the half-spacing
             // stagger: a step away from the centre column keeps the index going down and lowers it
             // going up, a step toward it keeps it going up and raises it going down.
             case MoveDirection.eLeftUp:    // 左上
-                rowNum -= 1;
-                if (rowNum < centre)
-                    colNum -= 1;
+                column -= 1;
+                if (column < centre)
+                    indexInColumn -= 1;
                 break;
             case MoveDirection.eLeftDown: // 左下
-                rowNum -= 1;
-                if (rowNum >= centre)
-                    colNum += 1;
+                column -= 1;
+                if (column >= centre)
+                    indexInColumn += 1;
                 break;
             case MoveDirection.eRightUp:     // 右上
-                rowNum += 1;
-                if (rowNum > centre)
-                    colNum -= 1;
+                column += 1;
+                if (column > centre)
+                    indexInColumn -= 1;
                 break;
             case MoveDirection.eRightDown:    //右下
-                rowNum += 1;
-                if (rowNum <= centre)
-                    colNum += 1;
+                column += 1;
+                if (column <= centre)
+                    indexInColumn += 1;
                 break;
             default:
                 break;
         }
-        return string.Format(POS_FORMAT, rowNum, colNum);
+        return string.Format(POS_FORMAT, column, indexInColumn);
     }
 
 }
