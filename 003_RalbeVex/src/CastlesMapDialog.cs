@@ -116,7 +116,7 @@ public class CastlesMapDialog : AY_DialogView
         }
     }
 
-    void StarChestTutorial(TutorialType tutprialType)
+    void StartTutorial(TutorialType tutprialType)
     {
         tutorialMarks = new List<AY_TutorialMark>(gameObject.GetComponentsInChildren<AY_TutorialMark>());
         var tutor = AddTutorial(tutprialType);
@@ -155,7 +155,7 @@ public class CastlesMapDialog : AY_DialogView
         // The first castle's mark is raised into the tutorial layer so it shows above the tutorial
         // mask.
         AY_ViewManager.main.PopupToLayer(markTrans, Layers.DlgTutorial, true, (int)LayerLevel.Normal);
-        StarChestTutorial(TutorialType.CastleMapTutorial);
+        StartTutorial(TutorialType.CastleMapTutorial);
     }
 
     public void PopBackMarkTrans()

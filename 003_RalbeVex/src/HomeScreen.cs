@@ -1343,7 +1343,7 @@ public class HomeScreen : AY_ScreenView
         return true;
     }
 
-    void StarChestTutorial(TutorialType tutprialType)
+    void StartTutorial(TutorialType tutprialType)
     {
         if (tutprialType == TutorialType.StarChestTutorial)
         {
@@ -1434,7 +1434,7 @@ public class HomeScreen : AY_ScreenView
         levelsDataMgr.PlayConstructionAppearAnim(go);
         yield return new WaitForSeconds(2.5f);
         TutorialType tutorialType = TutorialType.WelcomeTutorial;
-        StarChestTutorial(tutorialType);
+        StartTutorial(tutorialType);
     }
 
     void CheckTapCastleMapTutorial()
@@ -1447,7 +1447,7 @@ public class HomeScreen : AY_ScreenView
             {
                 AY_Data.SetBool("eventrecorder", TutorialType.TapCastleTutorial.ToString(), true, true);
                 type = TutorialType.TapCastleTutorial;
-                StarChestTutorial(type);
+                StartTutorial(type);
             }
         }
     }
@@ -1457,7 +1457,7 @@ public class HomeScreen : AY_ScreenView
         TutorialType tutorialType = GetChestTutorial();
         if (tutorialType != TutorialType.None)
         {
-            StarChestTutorial(tutorialType);
+            StartTutorial(tutorialType);
         }
     }
 
@@ -1466,7 +1466,7 @@ public class HomeScreen : AY_ScreenView
         TutorialType tutorialType = GetChestOpenTutorial();
         if (tutorialType != TutorialType.None)
         {
-            StarChestTutorial(tutorialType);
+            StartTutorial(tutorialType);
         }
     }
 
