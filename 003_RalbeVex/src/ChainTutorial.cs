@@ -73,8 +73,8 @@ public class ChainTutorial : BaseTutorialDialog
             for (int i = 0; i < bs.defaultLetterPosMatPos.Count; i++)
             {
                 var cell = bs.cellLayout.cellButtons[bs.defaultLetterPosMatPos[i]];
-                var hlSlot = cell.GetComponentInChildren<ChainsMachine>();
-                if(hlSlot != null)
+                var chainsMachine = cell.GetComponentInChildren<ChainsMachine>();
+                if(chainsMachine != null)
                 {
                     var tutorialTarget = cell.gameObject.GetAddComponent<AY_TutorialMark>();
                     if(!currentTarget.Contains(tutorialTarget))

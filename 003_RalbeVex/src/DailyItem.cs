@@ -39,7 +39,7 @@ public class DailyItem : MonoBehaviour
 		Btn.onClick.AddListener(OnBtnClick);
 		Hashtable hashtable = args as Hashtable;
 		string title = (string)hashtable["title"];
-		string daysCount = string.Format("+{0}", hashtable["itemCount"].ToString());
+		string itemCountText = string.Format("+{0}", hashtable["itemCount"].ToString());
 		if (titleText != null)
 		{
 			titleText.text = title;
@@ -47,7 +47,7 @@ public class DailyItem : MonoBehaviour
 
 		if (countText != null)
 		{
-			countText.text = daysCount;
+			countText.text = itemCountText;
 		}
 		// Parses the state from its name or numeric text; an unknown value throws.
 		DailyState state = (DailyState)System.Enum.Parse(typeof(DailyState), hashtable["dailyState"].ToString()); 

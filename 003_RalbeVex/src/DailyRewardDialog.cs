@@ -19,12 +19,12 @@ public class DailyRewardDialog : AY_DialogView
     public override void OnLoad(object args)
     {
         base.OnLoad(args);
-        bool boo = true;
+        bool todayClaimed = true;
         if (args != null)
         {
-            boo = (bool)args;
+            todayClaimed = (bool)args;
         }
-        InitDailyGroupStates(boo);
+        InitDailyGroupStates(todayClaimed);
     }
 
     public override void OnEnterEnd()

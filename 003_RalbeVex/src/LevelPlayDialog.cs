@@ -135,8 +135,8 @@ public class LevelPlayDialog : AY_DialogView {
         int topLevel = PlayerArchiveDataMngr.Instance.GetCommonDataAsInt(ArvhiveCommonProps.eTopLevel, 1);
         // The title is capped at the number of levels, e.g. top level 301 with 300 levels shows
         // "Level 300".
-        int count = topLevel <= LevelsDataMngr.Instance.levelsDic.Count ? topLevel : LevelsDataMngr.Instance.levelsDic.Count;
-        SetTMPText(this.titleText, string.Format("Level {0}", count));
+        int level = topLevel <= LevelsDataMngr.Instance.levelsDic.Count ? topLevel : LevelsDataMngr.Instance.levelsDic.Count;
+        SetTMPText(this.titleText, string.Format("Level {0}", level));
         UpdateBombCount();
     }
 
