@@ -24,7 +24,7 @@ public class ClaimDailyRewardDialog : AY_DialogView
             // item 0 and the eighth claim wraps back to item 0.
             List<ItemInfo> itemInfoList = LevelsDataMngr.Instance.DailyItemList;
             int rewardDays = AY_Data.GetInt("apprecorder", "SIGN_DAYS", 0);
-            int dayIndex = rewardDays % 7;
+            int dayIndex = rewardDays % DailyRewardDialog.DaysInAWeek;
             itemInfo = itemInfoList[dayIndex];
             return itemInfo;
         }

@@ -82,8 +82,8 @@ public class DailyRewardDialog : AY_DialogView
         daysCount = GetRightSignDays(daysCount);
         // Slots before this index are Past. For example, 9 sign days gives index 2, so days 1 and
         // 2 show as Past.
-        int beginIndex = daysCount % 7;
-        for (int i = 0; i < 7; i++)
+        int beginIndex = daysCount % DaysInAWeek;
+        for (int i = 0; i < DaysInAWeek; i++)
         {
             if (i < beginIndex)
             {

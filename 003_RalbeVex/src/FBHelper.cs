@@ -52,7 +52,7 @@ public class FBHelper
             {
                 // Only animation state 2 of the success dialog triggers the screen refresh; other
                 // states are ignored.
-                if (detail == 2)
+                if (detail == AY_DialogView.ANIM_STATE_OPENED)
                 {
                     UpdateProgress();
                 }

@@ -157,9 +157,9 @@ public class GoodsManager
             foreach (ItemInfo item in packageitems)
             {
                 if (item.itemType == "item_coin")
-                    IncreaseGoods(item.itemType, item.itemCount, 104, true);
+                    IncreaseGoods(item.itemType, item.itemCount, AY_ItemMgr.GET_ITEM_SOURCE_STARTER_PACK, true);
                 else
-                    IncreaseGoods(item.itemType, item.itemCount, 104, false);
+                    IncreaseGoods(item.itemType, item.itemCount, AY_ItemMgr.GET_ITEM_SOURCE_STARTER_PACK, false);
             }
         }
     }
