@@ -167,7 +167,7 @@ public class ChestOpenDialog : AY_DialogView
         int gap = itemList.Count > 1 ? totalAngle / (itemList.Count - 1) : 0;
         for (int i = 0; i < itemList.Count; i++)
         {
-            GameObject itemGo = Instantiate(itemPrefab) as GameObject;
+            GameObject itemGo = Instantiate(itemPrefab);
             itemGo.transform.SetParent(itemContainer);
 
             float x = -totalAngle / 2 + i * gap;
@@ -215,8 +215,7 @@ public class ChestOpenDialog : AY_DialogView
         {
             animTimeCount += waitAnimation.clip.length;
         }
-        float disTime = waitAnimStartTime + animTimeCount - nowTime;
-        return disTime;
+        return waitAnimStartTime + animTimeCount - nowTime;
     }
 
 }

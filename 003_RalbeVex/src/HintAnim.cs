@@ -86,7 +86,6 @@ public class HintAnim
     {
         // Count before the level is current coins minus those gained, e.g. 25 coins with 5 gained
         // gives 20.
-        int hintBegin = GoodsManager.coinCount - hintCount;
-        return hintBegin;
+        return GoodsManager.coinCount - hintCount;
     }
 }

@@ -192,8 +192,7 @@ public class LevelPlayDialog : AY_DialogView {
     /// </summary>
     int GetLeftBombCount() {
         int boomCount = AY_ItemMgr.GetItemCount ("booster_bomb");
-        int leftBoomCount = boomCount - selectedBombCount;
-        return leftBoomCount;
+        return boomCount - selectedBombCount;
     }
 
     int GetNeedBombCount() {
