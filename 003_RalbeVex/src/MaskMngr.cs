@@ -104,7 +104,7 @@ public class MaskMngr : MonoBehaviour, IPointerClickHandler
             for (int i = 0; i < objectsShouldHideWhenCancel.Count; i++)
             {
                 CanvasGroup cg = objectsShouldHideWhenCancel[i].GetAddComponent<CanvasGroup>();
-                cg.DOFade(0f, 0.5f);
+                cg.DOFade(0f, MASK_OUT_TIME);
             }
         }
 
@@ -112,7 +112,7 @@ public class MaskMngr : MonoBehaviour, IPointerClickHandler
         // reset to 0 so the next DoMask fades in from transparent. A mask shown within the wait
         // keeps its panels and image.
         int cancelledCount = shownCount;
-        GameUtils.WaitForSecondsDo(0.5f, () => {
+        GameUtils.WaitForSecondsDo(MASK_OUT_TIME, () => {
             if (cancelledCount != shownCount)
             {
                 return;
@@ -133,7 +133,7 @@ public class MaskMngr : MonoBehaviour, IPointerClickHandler
 
         CanvasGroup canvasGroup = this.gameObject.GetAddComponent<CanvasGroup>();
         // start fade
-        canvasGroup.DOFade(0f, 0.5f).OnComplete(() => {
+        canvasGroup.DOFade(0f, MASK_OUT_TIME).OnComplete(() => {
             gameObject.gameObject.SetActive(false);
         });
 

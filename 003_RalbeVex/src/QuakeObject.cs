@@ -8,7 +8,7 @@ public class QuakeObject : MonoBehaviour
 
 	public const float timeInternal = 6f;
 
-	private float leftTimeToQuake = 6f;
+	private float leftTimeToQuake = timeInternal;
 
 	private void Start()
 	{
@@ -33,7 +33,7 @@ public class QuakeObject : MonoBehaviour
 		// Any left click anywhere, not only on this object, restarts the 6-second countdown.
 		if (Input.GetMouseButtonDown(0))
 		{
-			this.leftTimeToQuake = 6f;
+			this.leftTimeToQuake = timeInternal;
 		}
 	}
 }
