@@ -66,9 +66,9 @@ public class MachineManager : MonoBehaviour
         float toRun = delay == -1f ? BattleScreen.instance.lastContext.lastDelay4CheckMachines : delay;
         GameUtils.WaitForSecondsDo(toRun, () =>
         {
-            foreach (var key in allLevelMachines)
+            foreach (var entry in allLevelMachines)
             {
-                key.Key.DoStepsChangeWork();
+                entry.Key.DoStepsChangeWork();
             }
         });
     }

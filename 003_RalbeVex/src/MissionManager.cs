@@ -66,13 +66,13 @@ public class MissionManager
 
 
         //父任务ID设置
-        foreach (var o in allMissions)
+        foreach (var entry in allMissions)
         {
-            if (!string.IsNullOrEmpty(o.Value.parentID))
+            if (!string.IsNullOrEmpty(entry.Value.parentID))
             {
-                if (allMissions[o.Value.parentID].subMissions == null)
-                    allMissions[o.Value.parentID].subMissions = new List<string>();
-                allMissions[o.Value.parentID].subMissions.Add(o.Value.ID);
+                if (allMissions[entry.Value.parentID].subMissions == null)
+                    allMissions[entry.Value.parentID].subMissions = new List<string>();
+                allMissions[entry.Value.parentID].subMissions.Add(entry.Value.ID);
             }
         }
     }
