@@ -19,10 +19,10 @@ public class PackItemView : AY_GridItemViewBase {
     /// </summary>
     private void ChangeItem()
     {
-        UnityEngine.Transform test = transform.GetChild(0);                                            
-        for (int i = 0; i < test.childCount; i++)                
+        UnityEngine.Transform firstChild = transform.GetChild(0);                                            
+        for (int i = 0; i < firstChild.childCount; i++)                
         {
-            UnityEngine.Transform Child = test.GetChild(i);
+            UnityEngine.Transform Child = firstChild.GetChild(i);
             if (Child.name !="GridView")
             {
                 Child.gameObject.SetActive(false);
@@ -30,7 +30,7 @@ public class PackItemView : AY_GridItemViewBase {
         }
         UnityEngine.GameObject lastItem = UnityEngine.GameObject.Instantiate(m_lastItemPrefab);
         lastItem.name = "ComingSoon";
-        AY_GameObjectUtils.SetParentAndAlign(lastItem, test.gameObject);
+        AY_GameObjectUtils.SetParentAndAlign(lastItem, firstChild.gameObject);
         // As first sibling it is drawn before, so behind, its siblings.
         lastItem.transform.SetSiblingIndex(0);
     } 

@@ -311,7 +311,7 @@ public static class PersistentConfigData
     public static bool CanPopTutorial(string itemTypeStr)
     {
         PlayerArchiveDataMngr pm = PlayerArchiveDataMngr.Instance;
-        int p1 = pm.TopLevel;
+        int topLevel = pm.TopLevel;
 
         bool alreadyClaimed = IsPropertyUnlockedRewardClaimed(itemTypeStr);
         if (alreadyClaimed)
@@ -321,33 +321,33 @@ public static class PersistentConfigData
 
         if (itemTypeStr == PropertyType.booster_bomb.ToString())
         {
-            int p2 = AY_Data.GetInt(GameParams, "bomb_unlock_level", -1);
+            int unlockLevel = AY_Data.GetInt(GameParams, "bomb_unlock_level", -1);
             // Bomb compares against unlock level + 1, unlike the other boosters.
-            if (p1 == p2 + 1)
+            if (topLevel == unlockLevel + 1)
             {
                 return true;
             }
         }
         else if (itemTypeStr == PropertyType.booster_wand.ToString())
         {
-            int p2 = AY_Data.GetInt(GameParams, "magic_unlock_level", -1);
-            if (p1 == p2)
+            int unlockLevel = AY_Data.GetInt(GameParams, "magic_unlock_level", -1);
+            if (topLevel == unlockLevel)
             {
                 return true;
             }
         }
         else if (itemTypeStr == PropertyType.booster_shuffle.ToString())
         {
-            int p2 = AY_Data.GetInt(GameParams, "shuffle_unlock_level", -1);
-            if (p1 == p2)
+            int unlockLevel = AY_Data.GetInt(GameParams, "shuffle_unlock_level", -1);
+            if (topLevel == unlockLevel)
             {
                 return true;
             }
         }
         else if (itemTypeStr == PropertyType.booster_power.ToString())
         {
-            int p2 = AY_Data.GetInt(GameParams, "universal_unlock_level", -1);
-            if (p1 == p2)
+            int unlockLevel = AY_Data.GetInt(GameParams, "universal_unlock_level", -1);
+            if (topLevel == unlockLevel)
             {
                 return true;
             }

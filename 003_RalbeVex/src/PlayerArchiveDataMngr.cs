@@ -410,11 +410,11 @@ public class PlayerArchiveDataMngr
 	public int GetCommonDataAsInt(ArvhiveCommonProps type, int defaultValue = 0)
 	{
 		// A missing or non-numeric value yields defaultValue.
-		string v = data.GetString(type.ToString(), defaultValue.ToString());
-		int v2;
-		if (int.TryParse(v, out v2))
+		string text = data.GetString(type.ToString(), defaultValue.ToString());
+		int result;
+		if (int.TryParse(text, out result))
 		{
-			return v2;
+			return result;
 		}
 		return defaultValue;
 	}
@@ -472,8 +472,8 @@ public class PlayerArchiveDataMngr
 
 			// A part's shown flag is stored in the archive under the part's own name. An absent
 			// key or "0" means it has not been shown yet.
-			string des = data.GetString(objectNames[i], "0");
-			if (des == "0")
+			string shownFlag = data.GetString(objectNames[i], "0");
+			if (shownFlag == "0")
 			{
 				Debug.Log("应该显示而没显示过的" + objectNames[i]);
 				unshownObjectNames.Add(objectNames[i]);
@@ -563,8 +563,8 @@ public class PlayerArchiveDataMngr
 			for (int i = 0; i < objectNames.Count; i++)
 			{//首先设置成最终状态，将需要动起来的设置默认值
 				
-				string des = data.GetString(objectNames[i], "0");
-				if (des == "0")
+				string shownFlag = data.GetString(objectNames[i], "0");
+				if (shownFlag == "0")
 				{
 					Debug.Log("应该显示而没显示过的" + objectNames[i]);
 					unshownObjectNames.Add(objectNames[i]);

@@ -342,12 +342,12 @@ public class PlayingData
             // The parent's aimCollections maps a collection id to a child order. The key whose
             // value equals this mission's order becomes currentParentCollection, and if several
             // match, the last one seen wins.
-            int id = mostUrgentMission.order;
+            int order = mostUrgentMission.order;
             // Looks up parentID with the indexer, so a parentID missing from allMissions throws.
             Mission par = MissionManager.Instance.allMissions[mostUrgentMission.parentID];
             foreach (var item in par.aimCollections)
             {
-                if (item.Value == id)
+                if (item.Value == order)
                 {
                     currentParentCollection = item.Key;
                 }
