@@ -92,7 +92,7 @@ public class QuestionnaireDialog : AY_DialogView
         GameApp.gtaService.LogEvent(eventName, paramList);
     }
 
-    static void TrackFbConnEndGTA(int popCount)
+    static void LogQuestionPopTimeGTA(int popCount)
 	{
 		string eventName = "qu_poptime";
 		Dictionary<ParamKey, string> paramList = new Dictionary<ParamKey, string>();
@@ -119,16 +119,16 @@ public class QuestionnaireDialog : AY_DialogView
         m_QuestionItems[0].SetActive(true);
         m_StartTitleText.text = (string)titles[0];
 
-        int rewDiamondCount = AY_Data.GetInt("appparams", "qu_reward", ParamsUtils.GetDefault<int>("qu_reward"));
-        this.reward = rewDiamondCount;
+        int rewardCoins = AY_Data.GetInt("appparams", "qu_reward", ParamsUtils.GetDefault<int>("qu_reward"));
+        this.reward = rewardCoins;
         // Zero and one both take the singular hint text.
-        if (rewDiamondCount <= 1)
+        if (rewardCoins <= 1)
         {
-            m_StartHintText.text = string.Format(AY_Localization.GetViewText(this.viewName, "QuStartHint_Single"), rewDiamondCount);
+            m_StartHintText.text = string.Format(AY_Localization.GetViewText(this.viewName, "QuStartHint_Single"), rewardCoins);
         }
         else
         {
-            m_StartHintText.text = string.Format(AY_Localization.GetViewText(this.viewName, "QuStartHint_Plural"), rewDiamondCount);
+            m_StartHintText.text = string.Format(AY_Localization.GetViewText(this.viewName, "QuStartHint_Plural"), rewardCoins);
         }
 
         GameApp.gtaService.LogQuestionnaireBegin();
@@ -246,8 +246,7 @@ public class QuestionnaireDialog : AY_DialogView
         // Coins are granted only when a HomeScreen exists; without one, finishing pays nothing.
         if (home)
         {
-            int rewDiamondCount = reward;
-            GoodsManager.IncreaseCoin(rewDiamondCount, source: 108);
+            GoodsManager.IncreaseCoin(reward, source: 108);
 
 			coinFlyAnim.destTrans = home.coinFlyAnim.destTrans;
 			coinFlyAnim.moreCoinBtn = home.coinFlyAnim.moreCoinBtn;
