@@ -63,7 +63,7 @@ public class MailDialog : AY_DialogView {
         if (itemList.Count > 0) {
             foreach (ItemInfo itemInfo in itemList) {
                 
-                GameObject go = (GameObject)GameObject.Instantiate (itemPrefab);
+                GameObject go = GameObject.Instantiate (itemPrefab);
                 go.transform.SetParent (itemContainer);
                 go.transform.localScale = Vector3.one;
                 go.transform.localPosition = Vector3.zero;

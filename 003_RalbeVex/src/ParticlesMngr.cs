@@ -151,7 +151,7 @@ public class ParticlesMngr : MonoBehaviour
         {
             if (wordPos == null)
             {
-                go = GameObject.Instantiate(indexedParticles[type]) as GameObject;
+                go = GameObject.Instantiate(indexedParticles[type]);
                 go.transform.SetParent(target.transform,false);
                 go.transform.position = target.transform.position;
             }
@@ -160,7 +160,7 @@ public class ParticlesMngr : MonoBehaviour
                 // With a parent given, the effect is created under wordPos instead of under the
                 // holder. Because of this the holder can stay childless, and a new effect is made
                 // on every call.
-                go = GameObject.Instantiate(indexedParticles[type], wordPos, false) as GameObject;
+                go = GameObject.Instantiate(indexedParticles[type], wordPos, false);
             }
         }
         else
