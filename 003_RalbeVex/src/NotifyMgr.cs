@@ -182,8 +182,7 @@ public class NotifyMgr
 
     private static JSONArray GetNotificationMessages(string messageName)
     {
-        JSONArray array = AY_Data.GetJsonNode(AY_Localization.Language, "Others")[messageName].AsArray;
-        return array;
+        return AY_Data.GetJsonNode(AY_Localization.Language, "Others")[messageName].AsArray;
     }
 
     static bool CanAddFullLifeNotify()

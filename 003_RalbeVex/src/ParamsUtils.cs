@@ -17,13 +17,12 @@ public abstract class ParamsUtils
 	/// </summary>
 	static ParamsUtils(){
 		//dafult values
-		var defaultVal = new Dictionary<string, string> {
+		defaultVal = new Dictionary<string, string> {
 			{ REQ_RATE_LEVELS, "18,33" },
 			{ QU_ENABLE, "1" },
 			{ QU_REWARD, "1000" },
 			{ WATCH_VIDEO_REWARD, "500" },
 		};
-		ParamsUtils.defaultVal = defaultVal;
 	}
 
 	protected ParamsUtils ()

@@ -62,8 +62,7 @@ public class ParticlesMngr : MonoBehaviour
 
     void LoadEffects()
     {
-        GameObject[] gos = Resources.LoadAll<GameObject>(PARTICLE_PATH);
-        allParticles = gos.ToList();
+        allParticles = Resources.LoadAll<GameObject>(PARTICLE_PATH).ToList();
     }
 
     void IndexParticles()

@@ -87,8 +87,7 @@ public class PlayerArchiveDataMngr
 	/// </summary>
 	private void AddItemAtribute()
 	{
-		Array a = Enum.GetValues(typeof(ArchiveItemType));
-		foreach (ArchiveItemType type in a)
+		foreach (ArchiveItemType type in Enum.GetValues(typeof(ArchiveItemType)))
 		{
 			data.SetString(type.ToString(), "0", true);
 		}
