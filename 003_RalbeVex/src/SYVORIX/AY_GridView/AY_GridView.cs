@@ -92,7 +92,7 @@ namespace SYVORIX.AY_GridView
             item.args = args;
 
             GameObject prefab = itemPrefab != null ? itemPrefab : m_ItemPrefab;
-            GameObject go = Instantiate(prefab, m_Content, false) as GameObject;
+            GameObject go = Instantiate(prefab, m_Content, false);
             go.name = prefab.name + "_" + items.Count;
             go.SetActive(true);
             RectTransform itemRect = go.GetAddComponent<RectTransform>();

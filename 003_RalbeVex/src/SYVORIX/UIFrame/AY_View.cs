@@ -41,9 +41,9 @@ namespace SYVORIX.UIFrame{
 		{
 			get{
 				if (_rectTransform == null) {
-					_rectTransform = gameObject.GetComponent<RectTransform>() as RectTransform;
+					_rectTransform = gameObject.GetComponent<RectTransform>();
 					if (_rectTransform == null) {
-						_rectTransform = gameObject.AddComponent<RectTransform>() as RectTransform;
+						_rectTransform = gameObject.AddComponent<RectTransform>();
 					}
 				}
 				return _rectTransform;
@@ -54,9 +54,9 @@ namespace SYVORIX.UIFrame{
 		public CanvasGroup canvasGroup{
 			get{
 				if (_canvasGroup == null) {
-					_canvasGroup = gameObject.GetComponent<CanvasGroup>() as CanvasGroup;
+					_canvasGroup = gameObject.GetComponent<CanvasGroup>();
 					if (_canvasGroup == null) {
-						_canvasGroup = gameObject.AddComponent<CanvasGroup>() as CanvasGroup;
+						_canvasGroup = gameObject.AddComponent<CanvasGroup>();
 					}
 					// A newly found or added group takes the current interactable flag, so it
 					// agrees with a value set before the group existed.
@@ -325,7 +325,7 @@ namespace SYVORIX.UIFrame{
 			string path = GetViewSource (viewType, viewName);
 			GameObject prefab = Resources.Load (path) as GameObject;
 			if (prefab) {
-				GameObject obj = GameObject.Instantiate (prefab) as GameObject;
+				GameObject obj = GameObject.Instantiate (prefab);
 				v = obj.GetComponent<AY_View> ();
 				if (v != null) {
 					v.gameObject.transform.SetParent(parent.transform);
@@ -343,7 +343,7 @@ namespace SYVORIX.UIFrame{
 		protected AY_View GenerateView(GameObject parent, AY_ViewType viewType, string viewName, GameObject prefab){
 			AY_View v;
 			if (prefab) {
-				GameObject obj = GameObject.Instantiate (prefab) as GameObject;
+				GameObject obj = GameObject.Instantiate (prefab);
 				v = obj.GetComponent<AY_View> ();
 				if (v != null) {
 					v.gameObject.transform.SetParent(parent.transform);
