@@ -707,9 +707,7 @@ namespace RalbeVex.Public
         {
             AY_ItemInfo retItemInfo = GetAddItemInfo(itemId);
 
-            AY_ItemSrcInfo retItemSrcInfo = retItemInfo.srcDetails.Find(p => p.srcID == source);
-
-            return retItemSrcInfo;
+            return retItemInfo.srcDetails.Find(p => p.srcID == source);
         }
 
         /// <summary>

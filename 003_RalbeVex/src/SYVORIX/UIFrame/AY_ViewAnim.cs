@@ -356,8 +356,7 @@ namespace SYVORIX.UIFrame
 
             try
             {
-                Ease re = (Ease)Enum.Parse(typeof(Ease), name, true);
-                return re;
+                return (Ease)Enum.Parse(typeof(Ease), name, true);
             }
             catch
             {
@@ -628,8 +627,7 @@ namespace SYVORIX.UIFrame
 
         private Rect GetBoundsFromCanvas(AnimElement elem)
         {
-            Rect re = GetCanvas(elem.target).GetComponent<RectTransform>().rect;
-            return re;
+            return GetCanvas(elem.target).GetComponent<RectTransform>().rect;
         }
 
         /// <summary>
