@@ -141,7 +141,7 @@ namespace RalbeVex.Public
 
 		// -- internal --
 
-		internal static bool DealRedeemAction(JSONNode actionJson, int getItemSource = 5)
+		internal static bool DealRedeemAction(JSONNode actionJson, int getItemSource = AY_ItemMgr.GET_ITEM_SOURCE_REDEEM)
 		{
 			bool handled = false;
 			if(actionJson != null && actionJson["action"] != null)

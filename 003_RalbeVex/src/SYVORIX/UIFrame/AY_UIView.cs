@@ -93,28 +93,28 @@ namespace SYVORIX.UIFrame{
 			}
 			// The state event carries 1 for enter begin, 2 for enter end, 3 for exit begin and 4
 			// for exit end.
-			onAnimStateChanged.Invoke (1);
+			onAnimStateChanged.Invoke (AY_DialogView.ANIM_STATE_OPEN);
 		}
 
 		public virtual void OnEnterEnd() {
 			if (hasAttachment) { // call attachment method
 				SendMessage ("OnViewEnterEnd", SendMessageOptions.DontRequireReceiver);
 			}
-			onAnimStateChanged.Invoke (2);
+			onAnimStateChanged.Invoke (AY_DialogView.ANIM_STATE_OPENED);
 		}
 
 		public virtual void OnExitBegin() {
 			if (hasAttachment) { // call attachment method
 				SendMessage ("OnViewExitBegin", SendMessageOptions.DontRequireReceiver);
 			}
-			onAnimStateChanged.Invoke (3);
+			onAnimStateChanged.Invoke (AY_DialogView.ANIM_STATE_CLOSE);
 		}
 
 		public virtual void OnExitEnd() {
 			if (hasAttachment) { // call attachment method
 				SendMessage ("OnViewExitEnd", SendMessageOptions.DontRequireReceiver);
 			}
-			onAnimStateChanged.Invoke (4);
+			onAnimStateChanged.Invoke (AY_DialogView.ANIM_STATE_FINISHED);
 		}
 
 		override public void OnUnload() {
