@@ -80,8 +80,8 @@ namespace RalbeVex.Public
                         string mailId = msg["id"].Value;
                         if (!HasRemoteMail(mailId))
                         {
-                            AY_MailData udr = new AY_MailData(MailSource.Remote, msg["type"].Value, mailId, msg["title"].Value, msg["message"].Value, msg["actions"].ToString());
-                            mailDatas.remoteMailList.Add(udr);
+                            AY_MailData mailData = new AY_MailData(MailSource.Remote, msg["type"].Value, mailId, msg["title"].Value, msg["message"].Value, msg["actions"].ToString());
+                            mailDatas.remoteMailList.Add(mailData);
                             bHave = true;
                         }
                     }
