@@ -170,11 +170,11 @@ public class SettingDialog : AY_DialogView
         view.onAnimStateChanged.AddListener((detail) => {
 
             // Detail 1 re-raises on open; detail 4 restores layers and returns the home buttons.
-            if (detail == 1)
+            if (detail == AY_DialogView.ANIM_STATE_OPEN)
             {
                 viewManager.PopupToLayer(view.transform, Layers.DlgTutorial, true, 0, true);
             }
-            else if (detail == 4)
+            else if (detail == AY_DialogView.ANIM_STATE_FINISHED)
             {
                 viewManager.BackToPreLayer(view.transform);
                 PopBackBtns();

@@ -56,11 +56,11 @@ public class ShopFailedDialog : AY_DialogView
         var xHomeScreen = FindObjectOfType<HomeScreen>();
         if(xHomeScreen == null)
         {
-            if (detail == 1)
+            if (detail == AY_DialogView.ANIM_STATE_OPEN)
             {
                 viewManager.PopupToLayer(this.transform, Layers.DlgTutorial, true, 1, true);
             }
-            else if (detail == 4)
+            else if (detail == AY_DialogView.ANIM_STATE_FINISHED)
             {
                 viewManager.BackToPreLayer(this.transform);
             }

@@ -87,11 +87,11 @@ public class ShopSucDialog : AY_DialogView
         if (xHomeScreen == null)
         {
            
-            if (detail == 1)
+            if (detail == AY_DialogView.ANIM_STATE_OPEN)
             {
                 viewManager.PopupToLayer(this.transform, Layers.DlgTutorial, true, 1, true);
             }
-            else if (detail == 4)
+            else if (detail == AY_DialogView.ANIM_STATE_FINISHED)
             {
                 viewManager.BackToPreLayer(this.transform);
             }
@@ -101,7 +101,7 @@ public class ShopSucDialog : AY_DialogView
         if(xHomeScreen != null)
         {
             int dialogCount = viewManager.GetDialogCount();
-            if (detail == 4 && dialogCount == 1)
+            if (detail == AY_DialogView.ANIM_STATE_FINISHED && dialogCount == 1)
             {
                 StartCoinFly();
             }
