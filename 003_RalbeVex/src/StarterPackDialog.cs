@@ -60,7 +60,7 @@ public class StarterPackDialog : AY_DialogView
 	{
 		int count = ParamsUtils.GetDefault<int>("watch_video_reward");
 		// The bonus amount comes from the "watch_video_reward" default parameter.
-		GoodsManager.IncreaseCoin(count, 110, false);
+		GoodsManager.IncreaseCoin(count, AY_ItemMgr.GET_ITEM_SOURCE_WATCH_VIDEO, false);
 		PlayCoinsFlyAnim();
 	}
 	private static void SetLastPopDate()

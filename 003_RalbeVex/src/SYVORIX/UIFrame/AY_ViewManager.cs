@@ -441,7 +441,7 @@ namespace SYVORIX.UIFrame
             {
                 var dialogLayer = layer.AddComponent<Canvas>();
                 dialogLayer.overrideSorting = true;
-                dialogLayer.sortingOrder = 300;
+                dialogLayer.sortingOrder = (int)Layers.Dialog;
                 layer.AddComponent<GraphicRaycaster>();
 
                 AddSafeArea(layer.transform);
