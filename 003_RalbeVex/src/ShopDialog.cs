@@ -360,8 +360,8 @@ public class ShopDialog : AY_DialogView
     {
         string priceValue = AY_IAPMgr.GetIapData("pkg_welcome_1", "localized_price");
         giftPackTag.text = string.IsNullOrEmpty(priceValue) ? "$--" : priceValue;
-        string XNoadsPriceValue = AY_IAPMgr.GetIapData("noads", "localized_price");
-        noAdsTag.text = string.IsNullOrEmpty(XNoadsPriceValue) ? "$--" : XNoadsPriceValue;
+        string noAdsPriceValue = AY_IAPMgr.GetIapData("noads", "localized_price");
+        noAdsTag.text = string.IsNullOrEmpty(noAdsPriceValue) ? "$--" : noAdsPriceValue;
 
         for (int i = 0; i < PriceTag.Length; i++)
         {
@@ -412,8 +412,8 @@ public class ShopDialog : AY_DialogView
             UpdateItemState();
             if (goodsId == "pkg_welcome_1")
             {
-                List<ItemInfo> XItemInfoLists = LevelsDataMngr.Instance.GiftPackItemList;
-                viewManager.PopupDialogByDef("ShopSucDialog", XItemInfoLists);
+                List<ItemInfo> itemInfoList = LevelsDataMngr.Instance.GiftPackItemList;
+                viewManager.PopupDialogByDef("ShopSucDialog", itemInfoList);
                                             
                 // The dialog is looked up right after the popup, so it must exist at once. Coins
                 // fly when it closes.
@@ -424,13 +424,13 @@ public class ShopDialog : AY_DialogView
             }
             else if(goodsId != "noads")
             {
-                List<ItemInfo> XItemInfoLists = new List<ItemInfo>();
+                List<ItemInfo> itemInfoList = new List<ItemInfo>();
                 // The coin amount shown comes from the product's local_title, which must parse as
                 // an integer.
                 int coints = int.Parse(AY_IAPMgr.GetIapData(goodsId, "local_title"));
-                ItemInfo m_redpacket = new ItemInfo("item_coin", coints);
-                XItemInfoLists.Add(m_redpacket);
-                viewManager.PopupDialogByDef("ShopSucDialog", XItemInfoLists);                
+                ItemInfo coinItem = new ItemInfo("item_coin", coints);
+                itemInfoList.Add(coinItem);
+                viewManager.PopupDialogByDef("ShopSucDialog", itemInfoList);                
                 
                 AY_DialogView view = viewManager.GetDialog("ShopSucDialog");
                 view.onClose.AddListener((detail) => {
@@ -440,8 +440,8 @@ public class ShopDialog : AY_DialogView
             else if(goodsId == "noads")
             {
                 // An empty list makes ShopSucDialog show the no-ads message instead of items.
-                List<ItemInfo> XItemInfoLists = new List<ItemInfo>();
-                viewManager.PopupDialogByDef("ShopSucDialog", XItemInfoLists);
+                List<ItemInfo> itemInfoList = new List<ItemInfo>();
+                viewManager.PopupDialogByDef("ShopSucDialog", itemInfoList);
             }
             // A no-ads success is never lifted to the tutorial layer.
             if (goodsId != "noads")
@@ -466,9 +466,9 @@ public class ShopDialog : AY_DialogView
     /// </summary>
     private void PopShopSucDlg()
     {
-        var xHomeScreen = FindObjectOfType<HomeScreen>();
+        var homeScreen = FindObjectOfType<HomeScreen>();
         AY_DialogView dialog = viewManager.GetDialog("ShopSucDialog");
-        if (xHomeScreen == null)
+        if (homeScreen == null)
         {
             viewManager.PopupToLayer(dialog.transform, Layers.DlgTutorial, true, 1, true);
             dialog.onClose.AddListener((detail) => {

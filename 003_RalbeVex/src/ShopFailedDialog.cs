@@ -53,8 +53,8 @@ public class ShopFailedDialog : AY_DialogView
     /// </summary>
     private void OnAnimStateChange(int detail)
     {
-        var xHomeScreen = FindObjectOfType<HomeScreen>();
-        if(xHomeScreen == null)
+        var homeScreen = FindObjectOfType<HomeScreen>();
+        if(homeScreen == null)
         {
             if (detail == AY_DialogView.ANIM_STATE_OPEN)
             {

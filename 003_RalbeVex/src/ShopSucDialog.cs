@@ -83,8 +83,8 @@ public class ShopSucDialog : AY_DialogView
 
     private void OnAnimStateChange(int detail)
     {
-        var xHomeScreen = FindObjectOfType<HomeScreen>();
-        if (xHomeScreen == null)
+        var homeScreen = FindObjectOfType<HomeScreen>();
+        if (homeScreen == null)
         {
            
             if (detail == AY_DialogView.ANIM_STATE_OPEN)
@@ -98,7 +98,7 @@ public class ShopSucDialog : AY_DialogView
         }
 
         // On the home screen, coins fly once closing leaves a single dialog open.
-        if(xHomeScreen != null)
+        if(homeScreen != null)
         {
             int dialogCount = viewManager.GetDialogCount();
             if (detail == AY_DialogView.ANIM_STATE_FINISHED && dialogCount == 1)

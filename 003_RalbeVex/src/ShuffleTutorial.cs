@@ -40,13 +40,13 @@ public class ShuffleTutorial : BaseTutorialDialog
         }
         if (index == 0)
         {
-            BattleScreen xBattleScreen = screen as BattleScreen;
+            BattleScreen battleScreen = screen as BattleScreen;
             // With no shuffle boosters owned, fills shuffle energy and enables the button, so the
             // taught tap is possible.
             if(AY_ItemMgr.GetItemCount("booster_shuffle") <=0)
             {
-                xBattleScreen.player.AddShuffleEnergy(PersistentConfigData.ShuffleFullEnergy, DataChangeType.eByTutoiral, null);
-                xBattleScreen.SetButtonState(xBattleScreen.shuffle, ButtonState.enabled);
+                battleScreen.player.AddShuffleEnergy(PersistentConfigData.ShuffleFullEnergy, DataChangeType.eByTutoiral, null);
+                battleScreen.SetButtonState(battleScreen.shuffle, ButtonState.enabled);
             }
 
             s1s.PlayForward();

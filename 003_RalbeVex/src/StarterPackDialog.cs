@@ -144,12 +144,12 @@ public class StarterPackDialog : AY_DialogView
             return;
         }
 
-        BattleScreen screenb = FindObjectOfType<BattleScreen>();
-        if (screenb)
+        BattleScreen battleScreen = FindObjectOfType<BattleScreen>();
+        if (battleScreen)
         {
-            coinFlyAnim.destTrans = screenb.coinFlyAnim.destTrans;
-            coinFlyAnim.moreCoinBtn = screenb.coinFlyAnim.moreCoinBtn;
-            coinFlyAnim.coinParticle = screenb.coinFlyAnim.coinParticle;
+            coinFlyAnim.destTrans = battleScreen.coinFlyAnim.destTrans;
+            coinFlyAnim.moreCoinBtn = battleScreen.coinFlyAnim.moreCoinBtn;
+            coinFlyAnim.coinParticle = battleScreen.coinFlyAnim.coinParticle;
             coinFlyAnim.PlayCoinsFlyAnim(callback);
         }
     }
@@ -205,8 +205,8 @@ public class StarterPackDialog : AY_DialogView
             {
                 List<ItemInfo> itemInfos = LevelsDataMngr.Instance.GiftPackItemList;
                 viewManager.PopupDialogByDef("ShopSucDialog", itemInfos);
-                AY_DialogView view1 = viewManager.GetDialog("ShopSucDialog");
-                view1.onAnimStateChanged.AddListener(
+                AY_DialogView view = viewManager.GetDialog("ShopSucDialog");
+                view.onAnimStateChanged.AddListener(
                     (detail) =>
                     {
                         if (detail == AY_DialogView.ANIM_STATE_CLOSE)
