@@ -185,11 +185,11 @@ public class SlotMachine : AY_DialogView
 		float finalMoveY = finalTurns * sampleGroupHeight;
 		// Target Y is the start Y plus index × (element height + space). For example, index 2 with
 		// 200 and 5 gives start + 410, and index -1 gives start − 205.
-		float fromY = startPosUp.y + (index * sampleElementHeight + index * space);
+		float targetY = startPosUp.y + (index * sampleElementHeight + index * space);
 
 		// With the fixed values (firstDistance 1, turnCount 0, finalTurns 1) the thresholds come
 		// out as (1, 1, 2).
-		return new Vector4 (firstDistance, firstDistance + turnCount, firstDistance + turnCount + finalTurns, fromY);
+		return new Vector4 (firstDistance, firstDistance + turnCount, firstDistance + turnCount + finalTurns, targetY);
 	}
 
 }

@@ -43,39 +43,39 @@ public class SpriteDataMngr
     private void LoadAllSprite()
     {
         allSprites = new Dictionary<string, Sprite>();
-        List<string> all = GameConst.GetAllCandys();
-        for (int i = 0; i < all.Count; i++)
+        List<string> candies = GameConst.GetAllCandys();
+        for (int i = 0; i < candies.Count; i++)
         {
-            allSprites.Add(all[i], LoadCollectionSpriteBytes(all[i]));
+            allSprites.Add(candies[i], LoadCollectionSpriteBytes(candies[i]));
         }
 
-        List<string> all1 = GameConst.GetAllMats();
-        for (int i = 0; i < all1.Count; i++)
+        List<string> mats = GameConst.GetAllMats();
+        for (int i = 0; i < mats.Count; i++)
         {
-            allSprites.Add(all1[i], LoadCollectionSpriteBytes(all1[i]));
+            allSprites.Add(mats[i], LoadCollectionSpriteBytes(mats[i]));
         }
 
-        List<string> all2 = GameConst.GetAllMachns();
-        for (int i = 0; i < all2.Count; i++)
+        List<string> machines = GameConst.GetAllMachns();
+        for (int i = 0; i < machines.Count; i++)
         {
-            allSprites.Add(all2[i], LoadCollectionSpriteBytes(all2[i]));
+            allSprites.Add(machines[i], LoadCollectionSpriteBytes(machines[i]));
         }
 
-        List<string> all3 = GameConst.GetAllMissionFatherCollections();
-        for (int i = 0; i < all3.Count; i++)
+        List<string> missionFatherCollections = GameConst.GetAllMissionFatherCollections();
+        for (int i = 0; i < missionFatherCollections.Count; i++)
         {
-            allSprites.Add(all3[i], LoadCollectionSpriteBytes(all3[i]));
+            allSprites.Add(missionFatherCollections[i], LoadCollectionSpriteBytes(missionFatherCollections[i]));
         }
 
-        List<string> all4 = GameConst.GetAllProps();
-        for (int i = 0; i < all4.Count; i++)
+        List<string> props = GameConst.GetAllProps();
+        for (int i = 0; i < props.Count; i++)
         {
-            allSprites.Add(all4[i], LoadCollectionSpriteBytes(all4[i]));
+            allSprites.Add(props[i], LoadCollectionSpriteBytes(props[i]));
         }
-        List<string> all5 = GameConst.GetAllCollectionGroups();
-        for (int i = 0; i < all5.Count; i++)
+        List<string> collectionGroups = GameConst.GetAllCollectionGroups();
+        for (int i = 0; i < collectionGroups.Count; i++)
         {
-            allSprites.Add(all5[i], LoadCollectionSpriteBytes(all5[i]));
+            allSprites.Add(collectionGroups[i], LoadCollectionSpriteBytes(collectionGroups[i]));
         }
         allSprites.Add("unversal_sprite", LoadCollectionSpriteBytes("unversal_sprite"));
         allSprites.Add("obs_bubble2", LoadCollectionSpriteBytes("obs_bubble2"));

@@ -55,14 +55,14 @@ public class WordsLibManager
         AllWords = new Dictionary<string, float>();
         foreach (string line in ReadLines(WORDS_PATH))
         {
-            string[] proper = line.Split(',');
-            AllWords[proper[0]] = float.Parse(proper[1]);
+            string[] fields = line.Split(',');
+            AllWords[fields[0]] = float.Parse(fields[1]);
         }
         boxLibs = NewLibs();
         foreach (string line in ReadLines(SORTED_LIB_PATH))
         {
-            string[] proper = line.Split(',');
-            boxLibs[(WordsBoxType)Enum.Parse(typeof(WordsBoxType), proper[0])].Add(proper[1]);
+            string[] fields = line.Split(',');
+            boxLibs[(WordsBoxType)Enum.Parse(typeof(WordsBoxType), fields[0])].Add(fields[1]);
         }
     }
 
