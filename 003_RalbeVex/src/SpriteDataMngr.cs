@@ -100,15 +100,13 @@ public class SpriteDataMngr
         string fullname = spritePath + imageName;
         Texture2D texture = StreamTextureLoader.GetTextureDefault();
         StreamTextureLoader.LoadTexture(fullname, ref texture, false, true);
-        Sprite newSprite = Sprite.Create(texture, new UnityEngine.Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
-        return newSprite;
+        return Sprite.Create(texture, new UnityEngine.Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
     }
 
     public SpriteRenderer[] LoadCollectionSpritePrefabs(string pathInResources)
     {
-        string path = pathInResources;
         // Returns null, not an empty array, when nothing is found at the Resources path.
-        GameObject container = Resources.Load<GameObject>(path);
+        GameObject container = Resources.Load<GameObject>(pathInResources);
         SpriteRenderer[] spriteCollection = null;
         if (container != null)
         {

@@ -421,7 +421,7 @@ namespace SYVORIX.UIFrame
             dialogLayer = addLayer("DialogLayer", m_MainPanel.transform);
             hudLayer = addLayer("HudLayer", m_MainPanel.transform);
             loadingLayer = addLayer("LoadingLayer", m_MainPanel.transform);
-            GameObject loadingNode = Instantiate(loadingPrefab, loadingLayer.transform) as GameObject;
+            GameObject loadingNode = Instantiate(loadingPrefab, loadingLayer.transform);
             loadingMask = loadingNode.GetComponent<LoadingMask>();
             loadingMask.gameObject.SetActive(false);
             loadingImg = loadingMask.img.GetComponent<Image>();
