@@ -16,28 +16,28 @@ public class AdsManager : MonoBehaviour
 
 	public static AdsManager instance;
 
-	static bool rewardTimeUpL = false;
+	static bool rewardTimeUp = false;
 	static RalbeVex.Public.DataClass data;
 	public const string cate = "ads";
 	bool firstAdsPoped = false;
 
-	public static bool RewardTimeUpL {
+	public static bool RewardTimeUp {
 		get {
-			return rewardTimeUpL;
+			return rewardTimeUp;
 		}
 
 		set {
 			// OnRewardTimeUp fires only when the flag goes from false to true. Going from true to
 			// false means the reward was used, and that stores the next time a video may be
 			// watched.
-			if (!rewardTimeUpL && value && OnRewardTimeUp != null) {
+			if (!rewardTimeUp && value && OnRewardTimeUp != null) {
 				OnRewardTimeUp ();
 			}
-			if (rewardTimeUpL && !value) {
+			if (rewardTimeUp && !value) {
                 //===设置下一次可观看时间
                 data.SetString("next_allow_watch_time", DateTime.Now.AddSeconds(PersistentConfigData.RewardVideoIntevalTime).ToString());
 			}
-			rewardTimeUpL = value;
+			rewardTimeUp = value;
 		}
 	}
 
@@ -154,14 +154,14 @@ public class AdsManager : MonoBehaviour
 
 	void CountRewardVideoTimeLives ()
 	{
-		if (!RewardTimeUpL) {
+		if (!RewardTimeUp) {
 			CheckRewardTimeUp ();
 		}
 	}
 
-	public static void ResetRewardTimerL ()
+	public static void ResetRewardTimer ()
 	{
-		RewardTimeUpL = false;
+		RewardTimeUp = false;
     }
 
 	public static float AdsLeftIntersttWaitTime ()
@@ -192,7 +192,7 @@ public class AdsManager : MonoBehaviour
 
 	public static bool CanWatchRewardNow ()
 	{
-		return RewardTimeUpL;
+		return RewardTimeUp;
 	}
 
 	IEnumerator OnApplicationFocus (bool focus)
@@ -213,7 +213,7 @@ public class AdsManager : MonoBehaviour
 		str = data.GetString ("next_allow_watch_time", now.ToString ());
 		if (!string.IsNullOrEmpty (str)) {
 			if (now >= DateTime.Parse (str)) {
-				RewardTimeUpL = true;
+				RewardTimeUp = true;
 			}
 		}
 	}

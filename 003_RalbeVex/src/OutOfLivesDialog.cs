@@ -144,7 +144,7 @@ public class OutOfLivesDialog : AY_DialogView {
     {
         if (state == RewardVideoStatus.Successed)
         {
-            AdsManager.ResetRewardTimerL();
+            AdsManager.ResetRewardTimer();
             closeDetail = 3;
             HPMgr.IncreaseItem ("item_heart", 1, 110);
             if(fromWhere == "level_outside")
