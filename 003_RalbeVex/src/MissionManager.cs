@@ -80,13 +80,13 @@ public class MissionManager
     /// <summary>
     /// 得到剩余的任务内容到target里
     /// </summary>
-    /// <param name="propers"></param>
-    public Dictionary<string, int> ParseCollections(int startIndex, string[] propers)
+    /// <param name="fields"></param>
+    public Dictionary<string, int> ParseCollections(int startIndex, string[] fields)
     {
         Dictionary<string, int> aimCollections = new Dictionary<string, int>();
-        for (int i = startIndex; i < propers.Length; i++)
+        for (int i = startIndex; i < fields.Length; i++)
         {
-            string[] temp = propers[i].Split(new char[] { '|' }, System.StringSplitOptions.RemoveEmptyEntries);
+            string[] temp = fields[i].Split(new char[] { '|' }, System.StringSplitOptions.RemoveEmptyEntries);
             try
             {
                 // A repeated item keeps its first count; a pair without a '|' or with a number

@@ -43,9 +43,9 @@ public class RaiseUpLayerAffair
     {
        public Transform parent;
         public int siblingIndex;
-        public OldInfo(Transform part,int siblingIndex)
+        public OldInfo(Transform parent,int siblingIndex)
         {
-            this.parent = part;
+            this.parent = parent;
             this.siblingIndex = siblingIndex;
         }
     }

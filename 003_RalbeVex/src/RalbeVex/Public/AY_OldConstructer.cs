@@ -50,13 +50,10 @@ namespace RalbeVex.Public
             AY_Data.SetInt(fileName, key, value);
         }
 
-        /// <summary>
-        /// The parameter named defaultValue is the value written, not a fallback.
-        /// </summary>
         [Obsolete]
-        public static void SetProfileStringValue(string fileName, string key, string defaultValue = null)
+        public static void SetProfileStringValue(string fileName, string key, string value = null)
         {
-            AY_Data.SetString(fileName, key, defaultValue);
+            AY_Data.SetString(fileName, key, value);
         }
     }
 }
