@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Reflection;
-using System.Reflection.Emit;
 using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
@@ -56,11 +55,7 @@ namespace RalbeVex.Tests
         {
             foreach (Type t in types)
             {
-                DynamicMethod rerun = new DynamicMethod("Restart" + t.Name, null, Type.EmptyTypes, t.Module, true);
-                ILGenerator il = rerun.GetILGenerator();
-                il.Emit(OpCodes.Call, t.TypeInitializer);
-                il.Emit(OpCodes.Ret);
-                rerun.Invoke(null, null);
+                RerunTypeInitializer(t);
             }
         }
 

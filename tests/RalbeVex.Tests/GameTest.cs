@@ -83,12 +83,18 @@ namespace RalbeVex.Tests
             }
             foreach (Type t in types)
             {
-                DynamicMethod rerun = new DynamicMethod("Restart" + t.Name, null, Type.EmptyTypes, t.Module, true);
-                ILGenerator il = rerun.GetILGenerator();
-                il.Emit(OpCodes.Call, t.TypeInitializer);
-                il.Emit(OpCodes.Ret);
-                rerun.Invoke(null, null);
+                RerunTypeInitializer(t);
             }
+        }
+
+        // Runs the type's static constructor again, as a new run of the program would.
+        protected static void RerunTypeInitializer(Type t)
+        {
+            DynamicMethod rerun = new DynamicMethod("Restart" + t.Name, null, Type.EmptyTypes, t.Module, true);
+            ILGenerator il = rerun.GetILGenerator();
+            il.Emit(OpCodes.Call, t.TypeInitializer);
+            il.Emit(OpCodes.Ret);
+            rerun.Invoke(null, null);
         }
 
         protected static HomeScreen Start()
